@@ -1,0 +1,11 @@
+using UnityEngine;
+using System.Runtime.CompilerServices;
+
+public class GuideButton
+{
+	public string ButtonName;
+
+	public string Content;
+
+	public int NeedLevel;
+}

@@ -1,0 +1,5 @@
+public class OnLineRole 
+{
+    public ClientRole role;
+    public Def.QQOpenInfo info;
+}

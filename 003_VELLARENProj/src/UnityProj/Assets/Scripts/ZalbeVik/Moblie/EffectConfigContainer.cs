@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace ZalbeVik.Moblie
+{
+	[System.Serializable]
+	public class EffectConfigContainer
+	{
+		public EffectConfig Effect=new EffectConfig();
+	}
+}
