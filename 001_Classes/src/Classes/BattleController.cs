@@ -185,6 +185,13 @@ public class BattleController : MonoBehaviour
 	void OnGUI()
 	{
 		
+		bool bCast0 = false;
+
+		// Spell
+		Spell spl = null;
+		EditorCharacter caster = null;
+		int targetIndex = -1;
+		CharactersGroup casterGroup = null;
 		GUILayout.BeginHorizontal();
 		{
 			GUILayout.BeginVertical();
@@ -203,13 +210,6 @@ public class BattleController : MonoBehaviour
 					GUILayout.EndHorizontal();
 				}
 
-				bool bCast0 = false;
-
-				// Spell
-				Spell spl = null;
-				EditorCharacter caster = null;
-				int targetIndex = -1;
-				CharactersGroup casterGroup = null;
 				if (GUILayout.Button("普通攻击"))
 				{
 					bCast0 = true;

@@ -31,6 +31,7 @@ namespace OldDef
         {
             this.WriteSelf(bw);
             bw.Write(this.childCount);
+            this.WriteChildren(bw);
         }
 
         public void Write(string filename)

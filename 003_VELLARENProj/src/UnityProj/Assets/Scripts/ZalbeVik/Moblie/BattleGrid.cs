@@ -25,6 +25,12 @@ namespace ZalbeVik.Moblie
 			FiveStars=2,
 
 			Parallel=3,
+
+			TIGHT_SQUARE=SixGrid,
+
+			STANDARD=Parallel,
+
+			Special3=Parallel,
 		}
 		
 		public static void UpdatePositions(Vector3 centerPosition)

@@ -1,0 +1,6 @@
+namespace ZalbeVik.SequentialAction
+{
+	public enum ActionEventType
+	{
+	}
+}
