@@ -20,7 +20,7 @@ public class DefinitionFileTests
         model.farDistance = 1.5f;
         model.nearDistance = 0.25f;
 
-        MaterialInfo mat = new MaterialInfo();
+        OldDef.MaterialInfo mat = new OldDef.MaterialInfo();
         mat.materialPath = "res\\module\\material\\knight.material";
         TextureInfo tex = new TextureInfo();
         tex.settingName = "_MainTex";
@@ -75,9 +75,9 @@ public class DefinitionFileTests
     [Fact]
     public void MaterialSavedAsBinaryReadsBackItsTextures()
     {
-        MaterialInfo mat = SampleModel().materials[0];
+        OldDef.MaterialInfo mat = SampleModel().materials[0];
 
-        MaterialInfo back = MaterialInfo.Read(new MemoryStream(mat.ToBytes()));
+        OldDef.MaterialInfo back = OldDef.MaterialInfo.Read(new MemoryStream(mat.ToBytes()));
 
         Assert.Equal(mat.materialPath, back.materialPath);
         Assert.Equal("res\\tex\\knight.tex", back[0].texturePath);

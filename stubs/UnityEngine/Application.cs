@@ -200,19 +200,22 @@ namespace UnityEngine
             Write(LogType.Exception, exception);
         }
 
+        // The player log: the process's standard error, whatever the game does with System.Console.
+        static readonly System.IO.TextWriter Log_ = new System.IO.StreamWriter(Console.OpenStandardError()) { AutoFlush = true };
+
         static void Write(LogType type, object message)
         {
             string text = message == null ? "Null" : message.ToString();
             switch (type)
             {
                 case LogType.Log:
-                    Console.Out.WriteLine(text);
+                    Log_.WriteLine(text);
                     break;
                 case LogType.Warning:
-                    Console.Out.WriteLine("Warning: " + text);
+                    Log_.WriteLine("Warning: " + text);
                     break;
                 default:
-                    Console.Error.WriteLine((type == LogType.Exception ? "Exception: " : "Error: ") + text);
+                    Log_.WriteLine((type == LogType.Exception ? "Exception: " : "Error: ") + text);
                     break;
             }
             PlayerLoop.Log(type, text);

@@ -131,6 +131,11 @@ namespace UnityEngine
     {
         bool enabled_ = true;
 
+        public bool isActiveAndEnabled
+        {
+            get { return enabled_ && gameObject.activeInHierarchy; }
+        }
+
         public bool enabled
         {
             get { return enabled_; }

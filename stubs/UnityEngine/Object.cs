@@ -73,6 +73,11 @@ namespace UnityEngine
         }
 
         // Deferred to the end of the frame (or t seconds later), as in Unity.
+        public static void DestroyObject(Object obj, float t = 0f)
+        {
+            Destroy(obj, t);
+        }
+
         public static void Destroy(Object obj, float t = 0f)
         {
             if (IsNull(obj))

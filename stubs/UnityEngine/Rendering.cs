@@ -20,6 +20,7 @@ namespace UnityEngine
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public float fieldOfView = 60f;
+        public float farClipPlane = 1000f;
         public int cullingMask = -1;
         public float depth;
         public RenderTexture targetTexture;
@@ -270,6 +271,17 @@ namespace UnityEngine
             Width_ = width;
             Height_ = height;
         }
+
+        public int antiAliasing { get; set; }
+        public TextureWrapMode wrapMode { get; set; }
+        public bool generateMips { get; set; }
+        public int anisoLevel { get; set; }
+    }
+
+    public enum TextureWrapMode
+    {
+        Repeat,
+        Clamp
     }
 
     public sealed class Mesh : Object

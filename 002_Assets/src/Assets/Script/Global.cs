@@ -12,6 +12,11 @@ public class Global : MonoBehaviour
 {
 	public delegate void OnDelegateBinLoaded( bool ok );
 
+	// 奖励类型（AwardReference.prize_type，与邮件附件的类型同值）
+	public enum RewardType { ITEM = 1, GOLD = 2, COIN = 3, HONOUR_TOKEN = 5, CHIVALROUS = 6, EXP = 7, HERO = 9, GOLD_REDEMPTION_TICKET = 12, ZQ_ZAN = 14 }
+	// 迷雾森林重置的消费类型
+	public const int PT_FOG_RESET = (int)C2SConsumption.MainType.FogForestReset;
+
 	public static string LoginUUID = string.Empty;
 	public static int gSectionID = -1;
 	public static Vector3 gDragDungeonPanelPosition;
@@ -619,13 +624,13 @@ public class Global : MonoBehaviour
         }
         label.text = content;
     }
-    public static void PlayUISound(string soundName, Vector3 position, bool bMaxVolume = false)
+    public static void PlayUISound(string soundName, Vector3 position = default(Vector3), bool bMaxVolume = false)
     {
         string path = string.Format("res/audio/music/{0}.audio", soundName);
         PlaySound(path, position, bMaxVolume);
     }
 
-    public static void PlaySound(string path, Vector3 position, bool bMaxVolume = false)
+    public static void PlaySound(string path, Vector3 position = default(Vector3), bool bMaxVolume = false)
     {
         UnityEngine.Object soundAsset = AssetLoader.GetAsset(path);
         if (!soundAsset)
@@ -1016,6 +1021,7 @@ public class Global : MonoBehaviour
 
         return notice;
     }
+    public static string GetSysNotice(uint ID) { return GetSysNotice((int)ID); }
 
 	// 获取NPC对话
 	public static string GetScenarioDialog(string npcName)

@@ -7,6 +7,8 @@ using UnityEngine;
 /// </summary>
 public static class GlobalConfig
 {
+    // 对战记录的结果（SKingFightRecord.result，站在 player1 一方；0 为未比）
+    public enum BattleWinType { BATTLEWINTYPE_WIN = 1, BATTLEWINTYPE_LOSE = 2 }
     /// <summary>
     /// map config
     /// </summary>

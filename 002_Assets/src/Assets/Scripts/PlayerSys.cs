@@ -94,6 +94,12 @@ public static class PlayerSys
 
     static Dictionary<string, List<MallItem>> MallItemList;
 
+    // 布阵操作类型（C2SSetBattleIndex.OperatType）
+    public static class BattleType
+    {
+        public const int Arena = (int)C2SSetBattleIndex.OperatType.Arena_NormalAttack_Setup;
+    }
+
 
     public class RoleByLevelCompare : IComparer<ClientRole>
     {
@@ -1670,7 +1676,7 @@ public static class PlayerSys
     /// </summary>
     /// <param name="itemIndex"></param>
     /// <param name="roleIndex"></param>
-    public static void UseItem(int itemIndex, int roleIndex)
+    public static void UseItem(int itemIndex, int roleIndex = -1)
     {
         if(!PackageSys.CheckUse(itemIndex,roleIndex))
         {

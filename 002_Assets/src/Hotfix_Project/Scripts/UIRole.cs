@@ -4,6 +4,7 @@ namespace UIElements
 {
     using System.Collections.Generic;
     using UnityEngine;
+    using proto;
     public class UIRole : UIIcon
     {
         private UIStars Star_;

@@ -618,7 +618,7 @@ public class NoviceGuide : UIPanelBehaviour
         return NowInfo_;
     }
 
-    public bool CheckNoviceGuide(string conditionType, string conditionValue)
+    public bool CheckNoviceGuide(string conditionType = null, string conditionValue = null)
     {
         CloseGuide();
         ShowInfo guideInfo = GetNoviceGuide(conditionType, conditionValue);

@@ -5,6 +5,12 @@ using proto;
 
 public class NoviceGuideDef
 {
+    // 引导条件的目标（CheckNoviceGuide 的 conditionValue）
+    public static class NoviceGuideTarget
+    {
+        public const string DungeonPanel = "DungeonPanel", StagesButton = "StagesButton", MonsterinfomationPanel = "MonsterinfomationPanel", StrongHoldBoss = "StrongHoldBoss";
+    }
+
     public enum GuideType
     {
         None                   = 0,

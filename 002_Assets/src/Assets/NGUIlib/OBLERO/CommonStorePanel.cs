@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UIElements;
-using Def;
+using static Def;
 using proto;
 
 public abstract class CommonStorePanel : UIPanelBehaviour

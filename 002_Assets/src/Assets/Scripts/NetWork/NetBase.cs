@@ -188,7 +188,7 @@ public static class NetBase
                     OnConnectClose(ce);
                     break;
                 case ClientEventID.ReceivePack:
-                    __NetWork.OnReceivePack(ce);
+                    HttpGameNetwork.OnReceivePack(ce);
                     break;
             }
         }
@@ -197,7 +197,7 @@ public static class NetBase
     //-----------------------------------------------------------------------
     // Event Handle
 
-    private static void OnConnectTimeout(Object src, System.Timers.ElapsedEventArgs ar)
+    private static void OnConnectTimeout(object src, System.Timers.ElapsedEventArgs ar)
     {
         mConnectTimer.Enabled = false;
         // if it is connected or closed, need not do it

@@ -23,9 +23,14 @@ public enum DungeonNoviceStep
 	CheckNeedClickFirstSkill = 6,
 	// 需要打开技能栏
 	NeedClickFirstSkill = 7,
+	// 需要拖出第一个技能
+	NeedDragFirstSkill = 8,
+	DragFirstSkillFinished = 9,
+	// 玩家自由操作
+	NeedController = 10,
 }
 
-class FightNode
+public class FightNode
 {
 	public FightEventType AnimationType;
 	public int Tick;
@@ -35,17 +40,17 @@ class FightNode
 	public RoleDungeonDisplay OwnerDisplay;
 }
 
-class SkillNode : FightNode
+public class SkillNode : FightNode
 {
 	public int OwnerId;
 	public int Rage;
 	public int SkillId;
 	public List<SkillEffect> TargetList;
-	public List<BuffEffect> Buffs = new List<BuffEffect>();
+	public List<proto.BuffEffect> Buffs = new List<proto.BuffEffect>();
 	public proto.ClientSpellControl Spell;
 }
 
-class SkillEffect
+public class SkillEffect
 {
 	public int UnitId;
 	public RoleDungeonDisplay Target;
@@ -57,10 +62,10 @@ class SkillEffect
 	public int HpStolen;
 	public int DmgReflect;
 	public int Hp;
-	public List<BuffEffect> Buffs = new List<BuffEffect>();
+	public List<proto.BuffEffect> Buffs = new List<proto.BuffEffect>();
 }
 
-class BuffNode : FightNode
+public class BuffNode : FightNode
 {
 	public int Value;
 	public BuffOnTimer.TimerType TimerType;
@@ -428,7 +433,7 @@ public class DungeonSceneDisplay: MonoBehaviour
 		{
 			for ( int i = 0; i < skillCount; i++ )
 			{
-				BuffEffect be = skill.buffeffect( i );
+				proto.BuffEffect be = skill.buffeffect( i );
 				var target = result.TargetList.Find ( delegate( SkillEffect e ) { 
 					return e.UnitId == be.ownerid; } 
 				);
@@ -1535,7 +1540,7 @@ public class DungeonSceneDisplay: MonoBehaviour
 			RoleUnit caster = node.OwnerRole;
 			caster.Role.Rage = snode.Rage;
 
-			foreach ( BuffEffect be in snode.Buffs )
+			foreach ( proto.BuffEffect be in snode.Buffs )
 			{
 				OnNewBuff( caster, be );
 			}
@@ -1559,7 +1564,7 @@ public class DungeonSceneDisplay: MonoBehaviour
 					UIDungeonPanel.Instance.UpdateGoldAmount( totalboss );
 				}
 				
-				foreach ( BuffEffect be in te.Buffs )
+				foreach ( proto.BuffEffect be in te.Buffs )
 				{
 					OnNewBuff( target, be );
 				}	
@@ -1590,7 +1595,7 @@ public class DungeonSceneDisplay: MonoBehaviour
 		}		
 	}
 		
-	void OnNewBuff( RoleUnit owner, BuffEffect be )
+	void OnNewBuff( RoleUnit owner, proto.BuffEffect be )
 	{
 		if ( be.has_imu() && be.imu )
 		{

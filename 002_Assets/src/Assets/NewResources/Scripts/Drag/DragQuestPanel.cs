@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using COM;
 using UIElements;
 public class DragQuestListItem : MonoBehaviour {
 
@@ -56,7 +55,7 @@ public class DragQuestListItem : MonoBehaviour {
         {
 			if(VIPDailyItem)
 			{
-				PlayerSys.GetVipGiftBag(COM.proto.C2SVip.OperateType.GetDailyPrize,PlayerInfo.Instance.Level);
+				PlayerSys.GetVipGiftBag(proto.C2SVip.OperateType.GetDailyPrize,PlayerInfo.Instance.Level);
 			}
             else if (EventDelegate.IsValid(OnReceiveClick))
             {
@@ -153,7 +152,7 @@ public class DragQuestListItem : MonoBehaviour {
             proto.GiftReference config = itemList[index];
             switch (config.gift_type)
             {
-                case COM.proto.GiftReference._GiftType.R_ITEM:
+                case proto.GiftReference._GiftType.R_ITEM:
                     {
                         proto.ItemReference item = GlobalConfig.GetItemReference(config.refid);
                         Items_[index].SetItem(item,true,false);
@@ -164,7 +163,7 @@ public class DragQuestListItem : MonoBehaviour {
                         Items_[index].SetFragmentActive(true);
                     }
                     break;
-                case COM.proto.GiftReference._GiftType.R_GOLD:
+                case proto.GiftReference._GiftType.R_GOLD:
                     {
                         Items_[index].SetIcon("icon_jb", true);
                         Items_[index].SetIconSize(54, 68);
@@ -174,7 +173,7 @@ public class DragQuestListItem : MonoBehaviour {
                         Items_[index].SetFragmentActive(false);
                     }
                     break;
-                case COM.proto.GiftReference._GiftType.R_DIAMOND:
+                case proto.GiftReference._GiftType.R_DIAMOND:
                     {
                         Items_[index].SetIcon("icon_zs", true);
                         Items_[index].SetIconSize(54, 68);
@@ -185,7 +184,7 @@ public class DragQuestListItem : MonoBehaviour {
 
                     }
                     break;
-                case COM.proto.GiftReference._GiftType.R_COIN:
+                case proto.GiftReference._GiftType.R_COIN:
                     {
                         Items_[index].SetIcon("icon_ldb", true);
                         Items_[index].SetIconSize(56, 60);
@@ -196,7 +195,7 @@ public class DragQuestListItem : MonoBehaviour {
 
                     }
                     break;
-                case COM.proto.GiftReference._GiftType.R_PRESTIGE:
+                case proto.GiftReference._GiftType.R_PRESTIGE:
                     {
                         Items_[index].SetIcon("icon_tl", true);
                         Items_[index].SetIconSize(54, 68);
@@ -207,7 +206,7 @@ public class DragQuestListItem : MonoBehaviour {
 
                     }
                     break;
-                case COM.proto.GiftReference._GiftType.R_EXP:
+                case proto.GiftReference._GiftType.R_EXP:
                     {
                         Items_[index].SetIcon("icon_exp", true);
                         Items_[index].SetIconSize(46, 44);
@@ -217,7 +216,7 @@ public class DragQuestListItem : MonoBehaviour {
                         Items_[index].SetFragmentActive(false);
                     }
                     break;
-                case COM.proto.GiftReference._GiftType.R_ROLE:
+                case proto.GiftReference._GiftType.R_ROLE:
                     {
 
                         proto.RoleReference item = GlobalConfig.GetRoleReference(config.id);
@@ -228,7 +227,7 @@ public class DragQuestListItem : MonoBehaviour {
                         Items_[index].SetFragmentActive(false);
                     }
                     break;
-                case COM.proto.GiftReference._GiftType.R_GUILD_CONTRIB:
+                case proto.GiftReference._GiftType.R_GUILD_CONTRIB:
                     {
                         Items_[index].SetIcon("icon_jb", true);
                         Items_[index].SetIconSize(54, 68);
@@ -238,7 +237,7 @@ public class DragQuestListItem : MonoBehaviour {
                         Items_[index].SetFragmentActive(false);
                     }
                     break;
-                case COM.proto.GiftReference._GiftType.R_CRYSTAL:
+                case proto.GiftReference._GiftType.R_CRYSTAL:
                     {
                         Items_[index].SetIcon("icon_zqwz", true);
                         Items_[index].SetIconSize(52, 52);
@@ -255,7 +254,7 @@ public class DragQuestListItem : MonoBehaviour {
     {
 
         int index = int.Parse(UIEventTrigger.current.gameObject.name);
-        COM.proto.ItemReference reference = new proto.ItemReference();
+        proto.ItemReference reference = new proto.ItemReference();
         switch (Items_[index].Index)
         {
             case 0:
@@ -530,8 +529,8 @@ public class DragQuestPanel : UIPanelBehaviour
 
         ClientQuest quest = DragQuestListItem.Current.Quest;
 
-        COM.proto.MapReference map = new global::COM.proto.MapReference();
-        COM.proto.SectionReference section = new global::COM.proto.SectionReference();
+        proto.MapReference map = new global::proto.MapReference();
+        proto.SectionReference section = new global::proto.SectionReference();
 
         switch (quest.Reference.condition)
         {
@@ -547,9 +546,9 @@ public class DragQuestPanel : UIPanelBehaviour
                 map = GlobalConfig.GetMapReference(quest.Reference.param1);
                 switch (map.map_type)
                 {
-                    case COM.proto.MapReference._MapType.COLOSSEUM: UIManager.ShowPanel<AbysmPanel>(); break;
-                    case COM.proto.MapReference._MapType.ARENA: UIManager.ShowPanel<ColosseumPanel>(); break;
-                    case COM.proto.MapReference._MapType.MARS: UIManager.ShowPanel<ArenaPanel>(); break;
+                    case proto.MapReference._MapType.COLOSSEUM: UIManager.ShowPanel<AbysmPanel>(); break;
+                    case proto.MapReference._MapType.ARENA: UIManager.ShowPanel<ColosseumPanel>(); break;
+                    case proto.MapReference._MapType.MARS: UIManager.ShowPanel<ArenaPanel>(); break;
                 }
                 break;
             case 6:

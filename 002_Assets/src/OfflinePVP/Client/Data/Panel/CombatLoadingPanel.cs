@@ -219,7 +219,7 @@ public class CombatLoadingPanel : MonoBehaviour {
                     continue;
                 }
 
-                BuffReference br = GlobalConfig.GetBuffReference(buffId);
+                proto.BuffReference br = GlobalConfig.GetBuffReference(buffId);
 
 			    if (br == null || br.res_id == 0)
 				    continue;

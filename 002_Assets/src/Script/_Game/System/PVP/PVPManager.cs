@@ -5,6 +5,8 @@ using UnityEngine;
 public class PVPManager
 {
     PvPNetworkService NetworkInst_;
+    // 在线 PvP 的类型（PvPType）：1 角斗场，2 最强王者跨服赛
+    public enum PVPType { COLOSSEUM = 1, CROSS_PK = 2 }
     public static readonly PVPManager Instance = new PVPManager();
     public int PvPType { get; set; }
     public bool IsLogin = false;

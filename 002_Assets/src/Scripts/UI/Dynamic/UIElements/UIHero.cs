@@ -127,7 +127,7 @@ namespace UIElements
                     if (runes[i] == null)
                     {
                         var runePath = Global.GetRuneIcon(i);
-                        item.SetItem(null, false, false, runePath);
+                        item.SetItem((ItemReference)null, false, false, runePath);
                     }
                     else
                     {

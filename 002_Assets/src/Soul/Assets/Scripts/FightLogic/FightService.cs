@@ -159,7 +159,7 @@ public class FightService : MonoBehaviour {
         return roles;
     }
 
-    private SkillEffect DoSkillDamage(ClientRole caster, ClientRole target, ClientSkill skill)
+    private proto.SkillEffect DoSkillDamage(ClientRole caster, ClientRole target, ClientSkill skill)
     {
         FightResult result = ComputeDamage(caster, target, skill);
         if(target.CheckStatus((int)BattleStatus.Bulwark))
@@ -167,7 +167,7 @@ public class FightService : MonoBehaviour {
             result.Hp = -Utility.GetValueByRate(result.Hp, target.BattleProperty.Shield);
         }
         target.ChangeHP(result.Hp);
-        SkillEffect skillEffect = new SkillEffect();
+        proto.SkillEffect skillEffect = new proto.SkillEffect();
         skillEffect.target = target.inFightId;
         skillEffect.val = result.Hp;
         skillEffect.hp = target.Hp;
@@ -202,7 +202,7 @@ public class FightService : MonoBehaviour {
         return skillEffect;
     }
 
-    private SkillEffect DoSkillCure(ClientRole caster, ClientRole target, ClientSkill skill)
+    private proto.SkillEffect DoSkillCure(ClientRole caster, ClientRole target, ClientSkill skill)
     {
         int rate = skill.Reference.damage_rate + skill.Reference.damage_grow * skill.Level;
         if(rate > 0)
@@ -212,11 +212,11 @@ public class FightService : MonoBehaviour {
         int value = Utility.GetValueByRate(caster.Attack, rate);
         value += Utility.GetValueByRate(value, target.BattleProperty.CureValueAdd);
         target.ChangeHP(value);
-        return new SkillEffect{target = target.inFightId, val = value, hp = target.Hp, target_rage = target.Rage};
+        return new proto.SkillEffect{target = target.inFightId, val = value, hp = target.Hp, target_rage = target.Rage};
     }
 
     
-    private SkillEffect DoSkillEffect(ClientRole caster, ClientRole target, ClientSkill skill, SkillEffect skillEffect, UseSkill msgUseSkill)
+    private proto.SkillEffect DoSkillEffect(ClientRole caster, ClientRole target, ClientSkill skill, proto.SkillEffect skillEffect, UseSkill msgUseSkill)
     {
         switch(skill.Reference.effect_type)//附加效果类型
         {
@@ -332,7 +332,7 @@ public class FightService : MonoBehaviour {
         return skillEffect; 
     }
 
-    private BuffEffect DoSkillBuff(ClientRole caster, ClientRole target, ClientSkill skill, int buffID, int hitRate)
+    private proto.BuffEffect DoSkillBuff(ClientRole caster, ClientRole target, ClientSkill skill, int buffID, int hitRate)
     {
         if (!Def.RateRand(hitRate)) {
             return null;
@@ -340,7 +340,7 @@ public class FightService : MonoBehaviour {
         BuffReference br = GlobalConfig.GetBuffReference(buffID);
         if(br == null) return null;
         
-        BuffEffect buffEffect = new BuffEffect();
+        proto.BuffEffect buffEffect = new proto.BuffEffect();
         if (target.CheckStatus((int)BattleStatus.Exempt)) {
             if (br.bufftype == (int)BuffType.Debuff) {
                 buffEffect.ownerid = target.inFightId;
@@ -404,7 +404,7 @@ public class FightService : MonoBehaviour {
         if ((skill.Reference.skill_type == 0) || (skill.Reference.skill_type == 3)) {
             foreach (ClientRole target in targets)
             {
-                SkillEffect skillEffect = DoSkillDamage(caster, target, skill);
+                proto.SkillEffect skillEffect = DoSkillDamage(caster, target, skill);
                 msgUseSkill.add_effect(skillEffect);
 
                 if (skill.Reference.skill_type == 3) {
@@ -421,7 +421,7 @@ public class FightService : MonoBehaviour {
                 if ((skill.Reference.buff1 == 0) || !target.IsAlive()) {
                     continue;
                 }
-                BuffEffect buffbb = DoSkillBuff(caster, target, skill, skill.Reference.buff1, skill.Reference.buff1_hit_rate);
+                proto.BuffEffect buffbb = DoSkillBuff(caster, target, skill, skill.Reference.buff1, skill.Reference.buff1_hit_rate);
                 if (buffbb != null) {
                     msgUseSkill.add_buffeffect(buffbb);
                 }
@@ -432,14 +432,14 @@ public class FightService : MonoBehaviour {
             }
         } else if (skill.Reference.skill_type == 1) {
             foreach (ClientRole target in targets){
-                SkillEffect skillEffect = DoSkillCure(caster, target, skill);
+                proto.SkillEffect skillEffect = DoSkillCure(caster, target, skill);
                 msgUseSkill.add_effect(skillEffect);
                 DoSkillEffect(caster, target, skill, skillEffect, msgUseSkill);
 
                 if (skill.Reference.buff1 == 0) {
                     continue;
                 }
-                BuffEffect buffbb = DoSkillBuff(caster, target, skill, skill.Reference.buff1, skill.Reference.buff1_hit_rate);
+                proto.BuffEffect buffbb = DoSkillBuff(caster, target, skill, skill.Reference.buff1, skill.Reference.buff1_hit_rate);
                 if (buffbb != null) {
                     msgUseSkill.add_buffeffect(buffbb);
                 }

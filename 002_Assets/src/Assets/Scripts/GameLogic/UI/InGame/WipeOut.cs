@@ -148,7 +148,7 @@ public class WipeOut : UIPanelBehaviour
             if (RabbitEffect_ == null) yield break;
             RabbitEffect_.name = "ui_rabbit";
             AssetLoader.ReplaceShader(RabbitEffect_);
-            U3D.Utility.SetLayerRecursively(RabbitEffect_, GlobalDefine.Layers.Player);
+            Utility.SetLayerRecursively(RabbitEffect_, GlobalDefine.Layers.Player);
             RabbitEffect_.transform.parent = Global.GetRenderTextureCamera().transform;
             RabbitEffect_.transform.localPosition = new Vector3(-0.13f, -1.1f, 7.5f);
             RabbitEffect_.transform.localEulerAngles = new Vector3(0, 90, 0);
@@ -604,8 +604,8 @@ public class WipeOut : UIPanelBehaviour
     {
         Exp_.gameObject.SetActive(true);
         Gold_.gameObject.SetActive(true);
-        StartCoroutine(U3D.Utility.NguiRollingIntLabel(Exp_, 0, exp, 1));
-        StartCoroutine(U3D.Utility.NguiRollingIntLabel(Gold_, 0, gold, 1));
+        StartCoroutine(Utility.NguiRollingIntLabel(Exp_, 0, exp, 1));
+        StartCoroutine(Utility.NguiRollingIntLabel(Gold_, 0, gold, 1));
 
         int index = 0;
         bool playSound = true;

@@ -14,6 +14,12 @@ public class AltarHeroPanel : UIPanelBehaviour
         DetailProperty = 3,         // 详细属性
     };
 
+    // 打开方式（OnShow 的第二个参数：地图类型）
+    public enum OpenType
+    {
+        Colosseum = (int)Colosseum_CONST.BATTLE_MAPTYPE,   // 从角斗场打开
+    }
+
     // 底部基础信息
     UISprite ProfessionSprite_;   // 英雄职业
     UILabel NameLabel_;           // 英雄名字

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UIElements;
-using Def;
+using static Def;
 using proto;
 
 public class MaterialCompare : IComparer<ClientItem>

@@ -65,7 +65,7 @@ namespace UIElements
 
         public void SetRune(string icon, bool operateSprite)
         {
-            SetItem(null, true, false, icon);
+            SetItem((ItemReference)null, true, false, icon);
             mOperateSprite.gameObject.SetActive(operateSprite);
         }
 

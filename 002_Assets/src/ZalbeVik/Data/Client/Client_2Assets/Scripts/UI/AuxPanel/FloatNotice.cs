@@ -5,6 +5,11 @@ using System.Collections.Generic;
 
 public class FloatNotice : MonoBehaviour
 {
+    // 飘字的类型：物品、英雄按 PrizeInfo.PrizeType，其余是系统通知 5010 + 类型 的货币名
+    public static class Type
+    {
+        public const int GainItem = (int)PrizeInfo.PrizeType.item, GainGold = 2, GainCoins = 3, GainHeroPoint = 5, GainEnery = 6, GainExp = 7, GainHero = (int)PrizeInfo.PrizeType.hero;
+    }
     public static FloatNotice mInstance { get; private set; }
     GameObject mTemplate = null;
     LinkedList<GameObject> mNoticeList = new LinkedList<GameObject>();

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using proto;
 
-public class __NetWork : MonoBehaviour
+public class HttpGameNetwork : MonoBehaviour
 {
     static bool mIsStart = false;
     static private Dictionary<int, PackHandle> mDispatcher;

@@ -1,0 +1,4 @@
+// Imported by StoreNotice.cs; no type of it is used.
+namespace Network
+{
+}

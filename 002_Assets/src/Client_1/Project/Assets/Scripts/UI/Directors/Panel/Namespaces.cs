@@ -1,0 +1,4 @@
+// Imported by CombatEvaluation.cs; no type of it is used.
+namespace Config
+{
+}

@@ -1,0 +1,8 @@
+// Imported by Loading.cs and LevelAccomplishReward.cs; no type of them is used.
+namespace SPacket
+{
+}
+
+namespace CEvent
+{
+}

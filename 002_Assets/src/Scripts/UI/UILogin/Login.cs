@@ -1,0 +1,86 @@
+using UnityEngine;
+using proto;
+
+/// <summary>
+/// 登录界面：加载参考数据，选服（上次进入的或推荐的），以输入的帐号登录，成功后进入主城。
+/// Global.InitScene 在 login 场景里把它挂到 LoginUI/login 上。
+/// </summary>
+public class Login : MonoBehaviour
+{
+    /// <summary>服务器拒绝登录时的提示</summary>
+    public const int LoginRefusedNotice = 12;
+
+    UIInput Account_;
+    bool BinLoaded_;
+    bool LoginRequested_;
+    ServerInfo Server_;
+
+    void Awake()
+    {
+        Account_ = transform.FindChild("Account").GetComponent<UIInput>();
+        UIEventListener.Get(transform.FindChild("Enter").gameObject).onClick = OnEnterClick;
+        PlayerSys.Login_Result += OnLoginResult;
+    }
+
+    void Start()
+    {
+        string account, password;
+        if (Global.GetAccountAndPassword(out account, out password))
+        {
+            Account_.value = account;
+        }
+
+        Server_ = Global.GetLastEnterServer();
+        if (Server_ != null)
+        {
+            RuntimeSetting.GameServerIp = Server_.Ip;
+            RuntimeSetting.GameServerPort = Server_.Port;
+        }
+        RuntimeSetting.ReferenceFilePath = AssetLoader.GetResourceRemoteUrl("res/runtimebin/reference.bytes");
+        StartCoroutine(Global.LoadBin(OnBinLoaded));
+    }
+
+    void OnDestroy()
+    {
+        PlayerSys.Login_Result -= OnLoginResult;
+    }
+
+    void OnBinLoaded(bool success)
+    {
+        BinLoaded_ = success;
+        if (LoginRequested_)
+        {
+            DoLogin();
+        }
+    }
+
+    void OnEnterClick(GameObject go)
+    {
+        Global.LoginUUID = Account_.value.Trim();
+        LoginRequested_ = true;
+        if (BinLoaded_)
+        {
+            DoLogin();
+        }
+    }
+
+    void DoLogin()
+    {
+        LoginRequested_ = false;
+        PlayerSys.Login(Global.LoginUUID, Global.LoginUUID, string.Empty, PlatformSDK.PlatformID.ToString());
+    }
+
+    void OnLoginResult(S2CLogin.ErrorCode code)
+    {
+        if (code != S2CLogin.ErrorCode.OK)
+        {
+            Global.Instance.SetSysNotice(LoginRefusedNotice);
+            return;
+        }
+        if (Server_ != null)
+        {
+            Global.WriteEnterServer(Server_.Ip);
+        }
+        Global.LoadMainTown();
+    }
+}

@@ -1,0 +1,219 @@
+// Stand-in for the game's server: the reply script, messages written in a readable text form and built into the
+// project's own proto classes.
+//   on <request id> [<request message>]          what follows answers this request id
+//   reply <id> <message> { field: value  sub { ... }  list: 1  list: 2 }
+// A repeated field is written once per element; enums by name; strings in double quotes; '#' starts a comment.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using ProtoBuf;
+
+public class Reply
+{
+    public int Id;
+    public ProtoMessage Message;
+}
+
+public class ReplyScript
+{
+    public readonly Dictionary<int, Type> RequestTypes = new Dictionary<int, Type>();
+    public readonly Dictionary<int, List<Reply>> Replies = new Dictionary<int, List<Reply>>();
+
+    readonly List<string> Tokens_ = new List<string>();
+    int Pos_;
+
+    public static ReplyScript Load(string path)
+    {
+        ReplyScript script = new ReplyScript();
+        script.Tokenize(File.ReadAllText(path));
+        int request = -1;
+        while (script.Pos_ < script.Tokens_.Count)
+        {
+            string word = script.Next();
+            if (word == "on")
+            {
+                request = int.Parse(script.Next());
+                script.Replies[request] = new List<Reply>();
+                if (script.Peek() != null && script.Peek() != "on" && script.Peek() != "reply")
+                {
+                    script.RequestTypes[request] = MessageType(script.Next());
+                }
+            }
+            else if (word == "reply" && request >= 0)
+            {
+                Reply reply = new Reply();
+                reply.Id = int.Parse(script.Next());
+                reply.Message = (ProtoMessage)Activator.CreateInstance(MessageType(script.Next()));
+                script.Expect("{");
+                script.ReadFields(reply.Message);
+                script.Replies[request].Add(reply);
+            }
+            else
+            {
+                throw new FormatException("reply script: unexpected '" + word + "'");
+            }
+        }
+        return script;
+    }
+
+    /// <summary>Reads one message of the given type, written in the text form, from a file.</summary>
+    public static ProtoMessage LoadMessage(string path, string typeName)
+    {
+        ReplyScript script = new ReplyScript();
+        script.Tokenize("{ " + File.ReadAllText(path) + " }");
+        ProtoMessage msg = (ProtoMessage)Activator.CreateInstance(MessageType(typeName));
+        script.Expect("{");
+        script.ReadFields(msg);
+        return msg;
+    }
+
+    public static Type MessageType(string name)
+    {
+        Type type = typeof(ProtoMessage).Assembly.GetType("proto." + name.Replace('.', '+'));
+        if (type == null)
+        {
+            throw new FormatException("reply script: no message proto." + name);
+        }
+        return type;
+    }
+
+    void Tokenize(string text)
+    {
+        int i = 0;
+        while (i < text.Length)
+        {
+            char c = text[i];
+            if (char.IsWhiteSpace(c))
+            {
+                i++;
+            }
+            else if (c == '#')
+            {
+                while (i < text.Length && text[i] != '\n')
+                {
+                    i++;
+                }
+            }
+            else if (c == '{' || c == '}' || c == ':')
+            {
+                Tokens_.Add(c.ToString());
+                i++;
+            }
+            else if (c == '"')
+            {
+                StringBuilder sb = new StringBuilder("\"");
+                for (i++; i < text.Length && text[i] != '"'; i++)
+                {
+                    sb.Append(text[i] == '\\' && i + 1 < text.Length ? text[++i] : text[i]);
+                }
+                Tokens_.Add(sb.ToString());
+                i++;
+            }
+            else
+            {
+                int start = i;
+                while (i < text.Length && !char.IsWhiteSpace(text[i]) && "{}:#\"".IndexOf(text[i]) < 0)
+                {
+                    i++;
+                }
+                Tokens_.Add(text.Substring(start, i - start));
+            }
+        }
+    }
+
+    string Peek()
+    {
+        return Pos_ < Tokens_.Count ? Tokens_[Pos_] : null;
+    }
+
+    string Next()
+    {
+        if (Pos_ >= Tokens_.Count)
+        {
+            throw new FormatException("reply script: unexpected end");
+        }
+        return Tokens_[Pos_++];
+    }
+
+    void Expect(string token)
+    {
+        string t = Next();
+        if (t != token)
+        {
+            throw new FormatException("reply script: '" + token + "' expected, found '" + t + "'");
+        }
+    }
+
+    void ReadFields(object msg)
+    {
+        for (string name = Next(); name != "}"; name = Next())
+        {
+            FieldInfo field = FindField(msg.GetType(), name);
+            Type type = field.FieldType;
+            IList list = null;
+            if (typeof(IList).IsAssignableFrom(type) && type != typeof(byte[]))
+            {
+                list = (IList)field.GetValue(msg);
+                type = type.GetGenericArguments()[0];
+            }
+            object value;
+            if (Peek() == "{")
+            {
+                Next();
+                value = Activator.CreateInstance(type);
+                ReadFields(value);
+            }
+            else
+            {
+                Expect(":");
+                value = Convert(Next(), type);
+            }
+            if (list != null)
+            {
+                list.Add(value);
+            }
+            else
+            {
+                field.SetValue(msg, value);
+            }
+        }
+    }
+
+    static FieldInfo FindField(Type type, string name)
+    {
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        for (Type t = type; t != null; t = t.BaseType)
+        {
+            foreach (string candidate in new[] { name, name + "_" })
+            {
+                FieldInfo field = t.GetField(candidate, flags);
+                if (field != null && Attribute.IsDefined(field, typeof(ProtoMemberAttribute)))
+                {
+                    return field;
+                }
+            }
+        }
+        throw new FormatException("reply script: " + type.Name + " has no field " + name);
+    }
+
+    static object Convert(string token, Type type)
+    {
+        if (type == typeof(string))
+        {
+            return token.StartsWith("\"") ? token.Substring(1) : token;
+        }
+        if (type.IsEnum)
+        {
+            return Enum.Parse(type, token);
+        }
+        if (type == typeof(bool))
+        {
+            return bool.Parse(token);
+        }
+        return System.Convert.ChangeType(token, type, CultureInfo.InvariantCulture);
+    }
+}

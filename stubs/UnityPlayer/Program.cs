@@ -1,0 +1,67 @@
+// Stand-in for the Unity player (the host example): it does Unity's part and no more. It puts UpdateResource in the
+// first scene, runs frames, and reads a person's actions line by line from standard input or from the file given:
+//   click <path>          a click on the UI object at that path of the screen dump
+//   type <path> <text>    types text into the input field at that path
+//   wait <seconds>        lets the game run that long
+//   screen                prints the text screen dump (what is on screen)
+//   quit                  ends the run
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+public static class Program
+{
+    const float FrameTime = 1f / 30f;
+
+    // What a person sees: standard output, whatever the game does with System.Console (PlayerSys redirects it).
+    static readonly TextWriter Out = new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true };
+
+    public static int Main(string[] args)
+    {
+        TextReader input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
+
+        PlayerLoop.LoadFirstScene("update", () => PlayerLoop.CreateSceneObject("UpdateResource").AddComponent<UpdateResource>());
+        PlayerLoop.Run(1f, FrameTime);
+
+        string line;
+        while (!PlayerLoop.QuitRequested && (line = input.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+            {
+                continue;
+            }
+            Out.WriteLine("> " + line);
+            string[] parts = line.Split(new[] { ' ' }, 3);
+            switch (parts[0])
+            {
+                case "click":
+                    if (!UICamera.Click(NGUIScreen.Find(parts[1])))
+                    {
+                        Out.WriteLine("nothing to click at " + parts[1]);
+                    }
+                    break;
+                case "type":
+                    if (!UICamera.Type(NGUIScreen.Find(parts[1]), parts.Length > 2 ? parts[2] : ""))
+                    {
+                        Out.WriteLine("no input field at " + parts[1]);
+                    }
+                    break;
+                case "wait":
+                    PlayerLoop.Run(float.Parse(parts[1], CultureInfo.InvariantCulture), FrameTime);
+                    continue;
+                case "screen":
+                    Out.Write(NGUIScreen.Dump());
+                    break;
+                case "quit":
+                    return 0;
+                default:
+                    Out.WriteLine("unknown action: " + parts[0]);
+                    break;
+            }
+            PlayerLoop.Run(0.2f, FrameTime);
+        }
+        return 0;
+    }
+}
