@@ -116,6 +116,8 @@ namespace UnityEngine
             {
                 IEnumerator top = Stack_.Peek();
                 bool moved;
+                MonoBehaviour caller = Messages.Running;
+                Messages.Running = Owner_;
                 try
                 {
                     moved = top.MoveNext();
@@ -125,6 +127,10 @@ namespace UnityEngine
                     Debug.LogException(e);
                     Finish();
                     return;
+                }
+                finally
+                {
+                    Messages.Running = caller;
                 }
                 if (Done_)
                 {

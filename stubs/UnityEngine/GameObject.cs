@@ -229,6 +229,12 @@ namespace UnityEngine
                     return found;
                 }
             }
+            // A script of a placeholder prefab looks for an object of that prefab: it is created there as a placeholder.
+            MonoBehaviour running = Messages.Running;
+            if (running != null && running.gameObject.Placeholder_)
+            {
+                return Placeholders.CreatePath(running.transform.root, path).gameObject;
+            }
             return null;
         }
 

@@ -174,6 +174,8 @@ namespace UnityEngine
                 }
                 args = new object[] { arg };
             }
+            MonoBehaviour caller = Running;
+            Running = mb;
             try
             {
                 object result = m.Invoke(mb, args);
@@ -187,8 +189,15 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException ?? e);
             }
+            finally
+            {
+                Running = caller;
+            }
             return true;
         }
+
+        // The behaviour whose message or coroutine is running (GameObject.Find looks in its placeholder prefab).
+        internal static MonoBehaviour Running;
 
         internal static bool Has(MonoBehaviour mb, string name)
         {

@@ -20,9 +20,11 @@ public static class Program
     public static int Main(string[] args)
     {
         TextReader input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
+        // What the game itself writes to System.Console goes to the player log, as in Unity.
+        Console.SetOut(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
 
         PlayerLoop.LoadFirstScene("update", () => PlayerLoop.CreateSceneObject("UpdateResource").AddComponent<UpdateResource>());
-        PlayerLoop.Run(1f, FrameTime);
+        Run(1f);
 
         string line;
         while (!PlayerLoop.QuitRequested && (line = input.ReadLine()) != null)
@@ -49,7 +51,7 @@ public static class Program
                     }
                     break;
                 case "wait":
-                    PlayerLoop.Run(float.Parse(parts[1], CultureInfo.InvariantCulture), FrameTime);
+                    Run(float.Parse(parts[1], CultureInfo.InvariantCulture));
                     continue;
                 case "screen":
                     Out.Write(NGUIScreen.Dump());
@@ -60,8 +62,18 @@ public static class Program
                     Out.WriteLine("unknown action: " + parts[0]);
                     break;
             }
-            PlayerLoop.Run(0.2f, FrameTime);
+            Run(0.2f);
         }
         return 0;
+    }
+
+    // Frames at the player's pace, in real time: downloads and the server answer while the game runs.
+    static void Run(float seconds)
+    {
+        for (float t = 0f; t < seconds && !PlayerLoop.QuitRequested; t += FrameTime)
+        {
+            PlayerLoop.Frame(FrameTime);
+            System.Threading.Thread.Sleep((int)(FrameTime * 1000));
+        }
     }
 }

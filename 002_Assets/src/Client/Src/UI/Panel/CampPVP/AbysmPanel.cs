@@ -77,8 +77,8 @@ public class AbysmPanel : UIPanelBehaviour, IFormationPanel
         button = new UIBase(Tips_.transform.FindChild("CloseButton"));
         button.SetClickTrigger(OnTipsCloseClick);
 
-        // 深渊的层: 深渊章节中没有上级的那些
-        LayerSections_ = GlobalConfig.GetSectionReferenceByType((int)SectionType.Abysm).Where(s => s.section_higher == 0).ToList();
+        // 深渊的层(深渊类型的章节, 按层数排)
+        LayerSections_ = GlobalConfig.GetAbysmSectionReference().Values.ToList();
         LayerSections_.Sort((s1, s2) => s1.section_index - s2.section_index);
     }
 
