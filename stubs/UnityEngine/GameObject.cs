@@ -229,11 +229,17 @@ namespace UnityEngine
                     return found;
                 }
             }
-            // A script of a placeholder prefab looks for an object of that prefab: it is created there as a placeholder.
+            // A script of a placeholder prefab looks for an object of that prefab: it is created there as a placeholder;
+            // in a blank placeholder scene, an object of the scene is created at its root.
             MonoBehaviour running = Messages.Running;
             if (running != null && running.gameObject.Placeholder_)
             {
                 return Placeholders.CreatePath(running.transform.root, path).gameObject;
+            }
+            if (Scene.BlankScene)
+            {
+                GameObject root = new GameObject(first, true, false);
+                return rest == null ? root : Placeholders.CreatePath(root.transform, rest).gameObject;
             }
             return null;
         }
@@ -282,6 +288,13 @@ namespace UnityEngine
                         list.Add(go);
                     }
                 }
+            }
+            // A blank placeholder scene answers a tag with one placeholder object of that tag.
+            if (list.Count == 0 && Scene.BlankScene)
+            {
+                GameObject go = new GameObject(tag, true, false);
+                go.tag = tag;
+                list.Add(go);
             }
             return list.ToArray();
         }

@@ -128,6 +128,9 @@ namespace UnityEngine
         static readonly List<string> LevelNames_ = new List<string>();
         internal static readonly Dictionary<string, Action> Definitions = new Dictionary<string, Action>();
         internal static string LevelName = "";
+
+        // The loaded scene is a blank placeholder (nobody defined it): its content is answered with placeholders.
+        internal static bool BlankScene;
         static string PendingLevel_;
         static AsyncOperation PendingOp_;
 
@@ -339,6 +342,7 @@ namespace UnityEngine
             LevelName = name;
             int index = LevelIndex(name);
             Action setup;
+            BlankScene = !Definitions.ContainsKey(name);
             if (Definitions.TryGetValue(name, out setup))
             {
                 if (setup != null)

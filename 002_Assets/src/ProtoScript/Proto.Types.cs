@@ -466,7 +466,7 @@ namespace proto
         [ProtoMember(59)] public int openmagictimes;
         [ProtoMember(60)] public bool playcg;
         [ProtoMember(61)] public int preview_refid;
-        [ProtoMember(62)] public byte[] quest_mask;
+        [ProtoMember(62)] public byte[] quest_mask = new byte[0];
         [ProtoMember(63)] private List<string> rechargeids_ = new List<string>();
         public int rechargeids_size() { return rechargeids_.Count; }
         public string rechargeids(int index) { return rechargeids_[index]; }

@@ -197,6 +197,8 @@ def cs_type(f):
 def default_of(f):
     if f.type == 'string':
         return ' = ""'
+    if f.type == 'bytes':
+        return ' = new byte[0]'
     return ''
 
 
