@@ -1,0 +1,124 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+
+// The game started as play.sh starts it: the static file server over 002_Assets/src/ServerData, the game server
+// stand-in with a reply script, UpdateResource in the first scene; then a person logs in. Shared by the tests
+// of the jobs that run from the city.
+public class BootedGame : IDisposable
+{
+    public static readonly string Root = FindRoot();
+    readonly Process Http_;
+
+    public BootedGame()
+    {
+        const string replies = "stubs/GameServer/replies/sample.txt";
+        const string account = "aria";
+        int httpPort = FreePort();
+        Http_ = Process.Start(new ProcessStartInfo("python3", "-m http.server " + httpPort + " --bind 127.0.0.1 --directory " + Path.Combine(Root, "002_Assets/src/ServerData"))
+        {
+            UseShellExecute = false,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        });
+        new Thread(() => Program.Main(new[] { Path.Combine(Root, replies), "9100", "9101" })) { IsBackground = true }.Start();
+        WaitForPort(httpPort);
+        WaitForPort(9100);
+
+        string host = "127.0.0.1:" + httpPort;
+        Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "serverlist.example=" + host + ";download.example=" + host);
+        Environment.SetEnvironmentVariable("UNITY_RESOURCES", Path.Combine(Root, "002_Assets/src/Resources"));
+        Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(Root, "002_Assets/src"));
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+
+        PlayerLoop.Reset();
+        PlayerLoop.LoadFirstScene("update", () => PlayerLoop.CreateSceneObject("UpdateResource").AddComponent<UpdateResource>());
+        RunUntil(() => NGUIScreen.Find("LoginUI/login/Enter") != null);
+        UICamera.Type(NGUIScreen.Find("LoginUI/login/Account"), account);
+        UICamera.Click(NGUIScreen.Find("LoginUI/login/Enter"));
+        RunUntil(() => Label("MainUI/BasePanel/Top_Anchor/Tweener/PlayerInfo/Name") != "");
+    }
+
+    public static string Label(string path)
+    {
+        GameObject go = NGUIScreen.Find(path);
+        UILabel label = go != null ? go.GetComponent<UILabel>() : null;
+        return label != null ? label.text : "";
+    }
+
+    // Runs frames (real time passes too: downloads and the server answer meanwhile) until the condition holds.
+    public static void RunUntil(Func<bool> condition, float seconds = 60f)
+    {
+        Stopwatch watch = Stopwatch.StartNew();
+        while (!condition())
+        {
+            if (watch.Elapsed.TotalSeconds > seconds)
+            {
+                throw new TimeoutException("the game did not get there; screen:\n" + NGUIScreen.Dump());
+            }
+            PlayerLoop.Frame(1f / 30f);
+            Thread.Sleep(2);
+        }
+    }
+
+    public static void Run(float seconds)
+    {
+        for (float t = 0f; t < seconds; t += 1f / 30f)
+        {
+            PlayerLoop.Frame(1f / 30f);
+            Thread.Sleep(2);
+        }
+    }
+
+    public void Dispose()
+    {
+        try
+        {
+            Http_.Kill();
+        }
+        catch (InvalidOperationException)
+        {
+        }
+    }
+
+    static int FreePort()
+    {
+        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
+    }
+
+    static void WaitForPort(int port)
+    {
+        for (int i = 0; i < 100; i++)
+        {
+            try
+            {
+                using (new TcpClient("127.0.0.1", port))
+                {
+                    return;
+                }
+            }
+            catch (SocketException)
+            {
+                Thread.Sleep(100);
+            }
+        }
+    }
+
+    static string FindRoot()
+    {
+        string dir = AppDomain.CurrentDomain.BaseDirectory;
+        while (!File.Exists(Path.Combine(dir, "Game.sln")))
+        {
+            dir = Path.GetDirectoryName(dir);
+        }
+        return dir;
+    }
+}
