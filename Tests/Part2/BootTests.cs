@@ -2,7 +2,8 @@ using Xunit;
 
 // The program's start: UpdateResource -> Global -> loading -> login (reference data, login request, snapshot)
 // -> loading -> city, through the game's own joins, on the stand-ins.
-public class BootTests : IClassFixture<BootedGame>
+[Collection("city")]
+public class BootTests
 {
     [Fact]
     public void BootEndsInTheCityHudWithThePlayerFromTheServer()
