@@ -8,7 +8,7 @@
 #        the screen goes to standard output, the game's log to standard error)
 set -euo pipefail
 cd "$(dirname "$0")"
-replies="${1:-stubs/GameServer/replies/sample.txt}"
+replies="${1:-stubs/GameServer/replies/sample}"
 actions="${2:-}"
 dotnet build stubs/UnityPlayer/UnityPlayer.csproj -nologo -v q >&2
 dotnet build stubs/GameServer/GameServer.csproj -nologo -v q >&2

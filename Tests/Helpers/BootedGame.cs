@@ -16,7 +16,7 @@ public class BootedGame : IDisposable
 
     public BootedGame()
     {
-        const string replies = "stubs/GameServer/replies/sample.txt";
+        const string replies = "stubs/GameServer/replies/sample";
         const string account = "aria";
         int httpPort = FreePort();
         Http_ = Process.Start(new ProcessStartInfo("python3", "-m http.server " + httpPort + " --bind 127.0.0.1 --directory " + Path.Combine(Root, "002_Assets/src/ServerData"))

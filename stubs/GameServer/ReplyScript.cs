@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the reply script, messages written in a readable text form and built into the
 // project's own proto classes.
-//   on <request id> [<request message>]          what follows answers this request id
+//   on <request id> [<request message>]          what follows answers this request id (a folder of scripts: the
+//                                                answers of every file, in file name order)
 //   reply <id> <message> { field: value  sub { ... }  list: 1  list: 2 }
 // A repeated field is written once per element; enums by name; strings in double quotes; '#' starts a comment.
 using System;
@@ -26,10 +27,16 @@ public class ReplyScript
     readonly List<string> Tokens_ = new List<string>();
     int Pos_;
 
+    // A file, or a folder whose *.txt files are read in name order as one script.
     public static ReplyScript Load(string path)
     {
         ReplyScript script = new ReplyScript();
-        script.Tokenize(File.ReadAllText(path));
+        string[] files = Directory.Exists(path) ? Directory.GetFiles(path, "*.txt") : new[] { path };
+        Array.Sort(files, StringComparer.Ordinal);
+        foreach (string file in files)
+        {
+            script.Tokenize(File.ReadAllText(file));
+        }
         int request = -1;
         while (script.Pos_ < script.Tokens_.Count)
         {
@@ -37,7 +44,10 @@ public class ReplyScript
             if (word == "on")
             {
                 request = int.Parse(script.Next());
-                script.Replies[request] = new List<Reply>();
+                if (!script.Replies.ContainsKey(request))
+                {
+                    script.Replies[request] = new List<Reply>();
+                }
                 if (script.Peek() != null && script.Peek() != "on" && script.Peek() != "reply")
                 {
                     script.RequestTypes[request] = MessageType(script.Next());

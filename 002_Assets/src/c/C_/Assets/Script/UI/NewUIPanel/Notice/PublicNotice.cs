@@ -18,6 +18,7 @@ public class PublicNotice : MonoBehaviour
         Instance = this;
         mHeadLabel = transform.FindChild("Head").GetComponent<UILabel>();
         mContentList = transform.FindChild("Content/List/Label").GetComponent<UILabel>();
+        new UIBase(transform.FindChild("Ok")).SetClickTrigger(OnOkClick);
         IsFirstShow = true;
         Show();
     }
