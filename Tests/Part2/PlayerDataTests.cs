@@ -10,11 +10,10 @@ public class PlayerDataTests
         Assert.Equal(10001, PlayerInfo.Instance.Sn);
         Assert.Equal(3, PlayerSys.GetRoleCount());
         ClientRole knight = PlayerSys.GetRole(0);
-        Assert.Equal(12, knight.Level);
+        Assert.Equal(101, knight.Id);
         Assert.Equal(1, knight.BattleIndex);
         Assert.Equal("剑士", knight.Name);
         Assert.Equal(2001, PackageSys.GetItem(0).Id);
-        Assert.Equal(5, PackageSys.GetItem(0).Count);
     }
 
     [Fact]

@@ -132,11 +132,12 @@ public static class Program
     {
         Type type;
         List<Reply> replies;
+        ProtoMessage request = null;
         lock (Lock_)
         {
             if (Script_.RequestTypes.TryGetValue(id, out type))
             {
-                ProtoMessage request = (ProtoMessage)Activator.CreateInstance(type);
+                request = (ProtoMessage)Activator.CreateInstance(type);
                 request.Parse(buf, offset, len);
                 Log("request " + id + ":");
                 request.Print();
@@ -150,6 +151,7 @@ public static class Program
                 Log("no reply for " + id);
                 replies = new List<Reply>();
             }
+            replies = replies.FindAll(r => r.Answers(request));
             foreach (Reply reply in replies)
             {
                 Log("reply " + reply.Id + " " + reply.Message.GetType().Name);

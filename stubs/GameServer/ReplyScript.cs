@@ -2,6 +2,7 @@
 // project's own proto classes.
 //   on <request id> [<request message>]          what follows answers this request id (a folder of scripts: the
 //                                                answers of every file, in file name order)
+//   on <request id> <request message> { field: value }   ... only the requests whose (scalar) fields have these values
 //   reply <id> <message> { field: value  sub { ... }  list: 1  list: 2 }
 // A repeated field is written once per element; enums by name; strings in double quotes; '#' starts a comment.
 using System;
@@ -17,6 +18,24 @@ public class Reply
 {
     public int Id;
     public ProtoMessage Message;
+    public ProtoMessage When;                  // the request fields this reply waits for (null: any request)
+    public List<FieldInfo> WhenFields;
+
+    public bool Answers(ProtoMessage request)
+    {
+        if (When == null)
+        {
+            return true;
+        }
+        foreach (FieldInfo field in WhenFields)
+        {
+            if (request == null || !Equals(field.GetValue(When), field.GetValue(request)))
+            {
+                return false;
+            }
+        }
+        return true;
+    }
 }
 
 public class ReplyScript
@@ -38,6 +57,8 @@ public class ReplyScript
             script.Tokenize(File.ReadAllText(file));
         }
         int request = -1;
+        ProtoMessage when = null;
+        List<FieldInfo> whenFields = null;
         while (script.Pos_ < script.Tokens_.Count)
         {
             string word = script.Next();
@@ -52,6 +73,15 @@ public class ReplyScript
                 {
                     script.RequestTypes[request] = MessageType(script.Next());
                 }
+                when = null;
+                whenFields = null;
+                if (script.Peek() == "{")
+                {
+                    script.Next();
+                    when = (ProtoMessage)Activator.CreateInstance(script.RequestTypes[request]);
+                    whenFields = new List<FieldInfo>();
+                    script.ReadFields(when, whenFields);
+                }
             }
             else if (word == "reply" && request >= 0)
             {
@@ -60,6 +90,8 @@ public class ReplyScript
                 reply.Message = (ProtoMessage)Activator.CreateInstance(MessageType(script.Next()));
                 script.Expect("{");
                 script.ReadFields(reply.Message);
+                reply.When = when;
+                reply.WhenFields = whenFields;
                 script.Replies[request].Add(reply);
             }
             else
@@ -158,11 +190,15 @@ public class ReplyScript
         }
     }
 
-    void ReadFields(object msg)
+    void ReadFields(object msg, List<FieldInfo> written = null)
     {
         for (string name = Next(); name != "}"; name = Next())
         {
             FieldInfo field = FindField(msg.GetType(), name);
+            if (written != null)
+            {
+                written.Add(field);
+            }
             Type type = field.FieldType;
             IList list = null;
             if (typeof(IList).IsAssignableFrom(type) && type != typeof(byte[]))

@@ -337,8 +337,15 @@ namespace UnityEngine
             get { return Children_.Count; }
         }
 
+        // On a placeholder the missing children are created (blank placeholders named by their index), as Find does.
         public Transform GetChild(int index)
         {
+            while (GameObject_.Placeholder_ && index >= Children_.Count)
+            {
+                GameObject go = new GameObject(Children_.Count.ToString(), true, GameObject_.IsAsset_);
+                go.layer = GameObject_.layer;
+                go.transform.SetParent(this, false);
+            }
             if (index < 0 || index >= Children_.Count)
             {
                 throw new UnityException("Transform child out of bounds");

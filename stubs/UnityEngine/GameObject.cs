@@ -160,6 +160,13 @@ namespace UnityEngine
         {
             List<T> list = new List<T>();
             Components.Collect(this, typeof(T), list);
+            if (list.Count == 0 && Placeholder_ && Placeholders.HeldKinds.ContainsKey(typeof(T).Name))
+            {
+                foreach (string kind in Placeholders.HeldKinds[typeof(T).Name])
+                {
+                    list.Add((T)(object)Components.Add(this, Components.TypeByName(kind), true));
+                }
+            }
             return list.ToArray();
         }
 

@@ -14,6 +14,13 @@ namespace UnityEngine
         const int MaxFillDepth = 4;
         static int FillDepth_;
 
+        // What a missing prefab object held of a general kind that the game takes by position from GetComponents:
+        // a ticker of the battle HUD's action bar (UITicker) holds its move tween, then its reach tween.
+        internal static readonly Dictionary<string, string[]> HeldKinds = new Dictionary<string, string[]>
+        {
+            { "UITweener", new[] { "TweenPosition", "TweenScale" } },
+        };
+
         internal static GameObject Asset(string name)
         {
             return new GameObject(name, true, true);

@@ -2,6 +2,7 @@
 // first scene, runs frames, and reads a person's actions line by line from standard input or from the file given:
 //   click <path>          a click on the UI object at that path of the screen dump
 //   type <path> <text>    types text into the input field at that path
+//   drag <path> <dx> <dy> drags the UI object at that path by (dx, dy) and lets it go over nothing
 //   wait <seconds>        lets the game run that long
 //   screen                prints the text screen dump (what is on screen)
 //   quit                  ends the run
@@ -48,6 +49,14 @@ public static class Program
                     if (!UICamera.Type(NGUIScreen.Find(parts[1]), parts.Length > 2 ? parts[2] : ""))
                     {
                         Out.WriteLine("no input field at " + parts[1]);
+                    }
+                    break;
+                case "drag":
+                    string[] delta = parts.Length > 2 ? parts[2].Split(' ') : new string[0];
+                    if (delta.Length != 2 || !UICamera.Drag(NGUIScreen.Find(parts[1]),
+                        new Vector2(float.Parse(delta[0], CultureInfo.InvariantCulture), float.Parse(delta[1], CultureInfo.InvariantCulture)), null))
+                    {
+                        Out.WriteLine("nothing to drag at " + parts[1]);
                     }
                     break;
                 case "wait":

@@ -162,10 +162,10 @@ namespace proto
     [ProtoContract(EnumPassthru = true)]
     public enum SectionType
     {
-        Normal = 1,
-        SectionNormal = 1,
-        SectionElite = 2,
-        Abysm = 3,
+        Normal = 0,
+        SectionNormal = 0,
+        SectionElite = 3,
+        Abysm = 2,
         FogForest = 4,
         SECTION_TYPE_FOGFOREST = 4,
     }

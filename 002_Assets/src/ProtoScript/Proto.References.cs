@@ -568,8 +568,8 @@ namespace proto
         [ProtoContract(EnumPassthru = true)]
         public enum Type
         {
-            SECTION_NORMAL = 1,
-            SECTION_ELITE = 2,
+            SECTION_NORMAL = 0,
+            SECTION_ELITE = 3,
         }
 
         [ProtoMember(1)] public int id;

@@ -429,6 +429,8 @@ public static class PlayerSys
     /// <returns></returns>
     static public bool IsMapFinished(int id)
     {
+        if (GlobalConfig.GetMapReference(id) == null)
+            return false;
         MapReference[] mrs=GlobalConfig.GetMapReferencesBySectionId(GlobalConfig.GetMapReference(id).section);
         for (int s = 0; s < mrs.Length; s++)
         {

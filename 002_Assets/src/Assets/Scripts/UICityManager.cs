@@ -55,6 +55,8 @@ public class UICityManager : UIManager
 		PublicNoticeGo_ = base.transform.FindChild("TopPanel/PublicNotice").gameObject;
 		PublicNoticeGo_.AddComponent<PublicNotice>();
         PublicNoticeGo_.SetActive(false);
+		//主城的界面都要用到新手引导（公告后先签到时不经过 CheckNovice）
+		Global.CreateNovice();
 
 		DontDestroyOnLoad(this);
 
@@ -500,6 +502,10 @@ public class UICityManager : UIManager
 
 	public override void ButtonClick(string name)
 	{
+		//新手引导中不能点的主界面按钮
+		if (NoviceGuide.CheckCantOperate(NoviceGuide.OperateType.MainUIButton, name))
+			return;
+
         if (name != "RestoreEnergyButton")
         {
             //副本加载的时候点界面上的按钮会报错

@@ -4,7 +4,7 @@ using proto;
 using UIElements;
 
 /// <summary>
-/// 怪物挑战页选中关卡的信息: 关卡名, 星级, 体力消耗, 敌方阵容, 掉落; 挑战进入布阵
+/// 怪物挑战页选中关卡的信息: 关卡名, 星级, 体力消耗, 敌方阵容, 掉落; 挑战进入布阵; 三星关卡可扫荡
 /// </summary>
 public class Monsterinformation : MonoBehaviour, IFormationPanel
 {
@@ -18,6 +18,7 @@ public class Monsterinformation : MonoBehaviour, IFormationPanel
     private readonly List<UIItem> Rewards_ = new List<UIItem>();
     private readonly List<ItemReference> RewardItems_ = new List<ItemReference>();
     private MapReference Map_;
+    private UIBase WipeOutButton_;
 
     void Awake()
     {
@@ -41,6 +42,8 @@ public class Monsterinformation : MonoBehaviour, IFormationPanel
         button.SetClickTrigger(OnFightClick);
         button = new UIBase(transform.FindChild("CloseButton"));
         button.SetClickTrigger(OnCloseClick);
+        WipeOutButton_ = new UIBase(transform.FindChild("WipeOutButton"));
+        WipeOutButton_.SetClickTrigger(OnWipeOutClick);
     }
 
     public void SetActive(bool active)
@@ -57,6 +60,7 @@ public class Monsterinformation : MonoBehaviour, IFormationPanel
         Energy_.text = string.Format(Global.GetSysNotice(500140), map.energy_cost);
         MapInfo mapInfo = PlayerSys.GetMap(map.id);
         Stars_.SetStar(mapInfo != null ? mapInfo.Score : 0);
+        WipeOutButton_.SetActive(mapInfo != null && mapInfo.Score == 3);
 
         Team team = map.GetTeamOfDungeon();
         for (int i = 0; i < MONSTER_COUNT; i++)
@@ -115,6 +119,11 @@ public class Monsterinformation : MonoBehaviour, IFormationPanel
             return;
         }
         UIManager.ShowPanel<FormationPanel>(new object[] { this });
+    }
+
+    private void OnWipeOutClick()
+    {
+        UIManager.ShowPanel<WipeOut>(Map_);
     }
 
     private void OnCloseClick()

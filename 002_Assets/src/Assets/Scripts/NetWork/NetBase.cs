@@ -18,6 +18,8 @@ public static class NetBase
     private static System.Timers.Timer mConnectTimer = new System.Timers.Timer(10000);
 
     private static int SessionID;
+    private static string mAddress;
+    private static int mPort;
 
     static NetBase()
     {
@@ -103,6 +105,12 @@ public static class NetBase
                 {
                     mSession = new ClientSession();
                 }
+                else
+                {
+                    return true; // 上一个请求还在进行：排在它后面，连接关闭后再发
+                }
+                mAddress = Address;
+                mPort = port;
 
                 IPAddress ip = IPAddress.Parse(Address);
                 IPEndPoint ipEndPoint = new IPEndPoint(ip, port);
@@ -115,6 +123,7 @@ public static class NetBase
             catch (SocketException e)
             {
                 Debug.Log("connect except " + e.Message);
+                mSession = null;
                 return false; // return, otherwise controller will throw exception
             }
         }
@@ -156,11 +165,6 @@ public static class NetBase
     {
         lock (mLock)
         {
-            if (IsBeginClose())
-            {
-                Debug.Log("closing");
-                return;
-            }
             mSession.mSendBuf.AddLast(msg);
         }
     }
@@ -262,9 +266,14 @@ public static class NetBase
             return;
         }
 
+        LinkedList<Byte[]> waiting = mSession.mSendBuf;
         mSession.mAsyncOps[(int)NetMsg.eAsyncOp.Close] = null;
         mSession = null;
         mConnectClose();
+        if (waiting.Count > 0 && Connect(mAddress, mPort))
+        {
+            mSession.mSendBuf = waiting;
+        }
     }
 
     //-----------------------------------------------------------------------

@@ -20,6 +20,12 @@ public class Login : MonoBehaviour
         Account_ = transform.FindChild("Account").GetComponent<UIInput>();
         UIEventListener.Get(transform.FindChild("Enter").gameObject).onClick = OnEnterClick;
         PlayerSys.Login_Result += OnLoginResult;
+
+        // 回到登录（选项面板、S2CSystem）：跨场景保留的主城界面属于上一次登录，下次进城时重建
+        if (UICityManager.Instance != null)
+        {
+            Destroy(UICityManager.Instance.gameObject);
+        }
     }
 
     void Start()

@@ -639,7 +639,7 @@ public class AISkillSelector
 
         if (skill.Reference.skill_type == (int)SKILL_TYPE.CURE_TYPE)
         {
-            TargetTeam_ = enemyTeam;
+            TargetTeam_ = myTeam;
         }
 
         List<int> targetList = LineUp.GetTarget(skill.Reference.target_type, OurTeam_, TargetTeam_, Caster_);

@@ -62,6 +62,7 @@ public class StrongestKingPanel : UIPanelBehaviour ,IFormationPanel
 
         StoreButton_ = new UIElements.UIBase(EventReceiver_.transform.Find("Main/StoreButton"));
         StoreButton_.SetClickTrigger(OnStoreButtonClick);
+        new UIElements.UIBase(EventReceiver_.transform.Find("Main/QuestButton")).SetClickTrigger(() => UIManager.ShowPanel<StrongestKingQuestPanel>());
 
         FightButton_ = new UIElements.UIBase(EventReceiver_.transform.Find("Main/FightButton"));
         FightButton_.SetClickTrigger(OnFightButtonClick);

@@ -379,6 +379,7 @@ public class PackageSys
             {
                 ClientItem citem = new ClientItem(src.Id);
                 citem.Index = i;
+                citem.Count = src.Count;
                 result.Add(citem);
             }
         }

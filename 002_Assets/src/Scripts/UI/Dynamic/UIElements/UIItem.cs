@@ -67,11 +67,14 @@ namespace UIElements
             {
                 SetIcon(icon, bReset);
             }
-            if (Name_)
+            if (Name_ && item != null)
             {
                 Name_.text = item.name;
             }
-            SetFragment(item);
+            if (item != null)
+            {
+                SetFragment(item);
+            }
         }
 
         public void SetItem(ClientItem item, bool bShowFrame = true, bool bReset = false, string iconRes = null)

@@ -70,6 +70,7 @@ public class ChatPanel : UIPanelBehaviour
         EventDelegate.Add(toggle.onChange, OnToggle);
         NewChatNoticeList_[2] = tabTf.FindChild("Button3/Notice").gameObject;
         NewChatNoticeList_[2].SetActive(false);
+        foreach (UIToggle tab in tabTf.GetComponentsInChildren<UIToggle>(true)) tab.group = 101; // 三个标签页同一组(预设里设的)
 
         uiBase = new UIElements.UIBase(tf.FindChild("CloseButton"));
         uiBase.SetClickTrigger(OnCloseClick);

@@ -23,6 +23,7 @@ public class TipsNotice : MonoBehaviour
         Gold_ = transform.FindChild("Gold").gameObject;
         GoldNum_ = Gold_.transform.FindChild("Num").GetComponent<UILabel>();
         Background_ = transform.FindChild("Background").GetComponent<UISprite>();
+        gameObject.SetActive(false);    // 按下图标时才显示
     }
 
     public void SetItem(proto.ItemReference item)
