@@ -294,7 +294,7 @@ public class CombatFailed : UIPanelBehaviour, IFormationPanel
 		damage = 0;
 		for( int i = 0; i < 5 ; ++i )
 		{
-			ClientRole role = BattleSys.GetEnemy( BattleSys.GetNowWave() - 1, i );
+			ClientRole role = BattleSys.GetEnemy( BattleSys.GetNowWave() - (BattleSys.IsOnLinePVP() ? 1 : 0), i );
 			if( null == role )
 				continue;
 			damage += FightRecorder.Instance.GetDamageByFightID( role.BattleIndex + BattleSys.EnemyTeamPrefix );
@@ -325,7 +325,7 @@ public class CombatFailed : UIPanelBehaviour, IFormationPanel
 		index = 0;
 		for( int i = 0 ; i < 5 ; ++i )
 		{
-			ClientRole role = BattleSys.GetEnemy( BattleSys.GetNowWave() - 1, i );
+			ClientRole role = BattleSys.GetEnemy( BattleSys.GetNowWave() - (BattleSys.IsOnLinePVP() ? 1 : 0), i );
 			if( null == role )
 				continue;
             EnemyInStatistics_[index].SetRole(role, true);

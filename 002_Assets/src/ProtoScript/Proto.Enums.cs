@@ -84,7 +84,7 @@ namespace proto
         EQUIPABLE = 1,
         ItemEquipFragment = 4,
         ItemRoleFragment = 5,
-        SOULISTONE = 5,
+        SOULISTONE = 6,
         ItemRuneFragment = 6,
     }
 

@@ -10,15 +10,6 @@ public class BagTests
     const string Grid = Bag + "Items/List/Grid(Clone)/";
     const string Info = Bag + "Property/Content/Information/";
 
-    public BagTests()
-    {
-        // What the public notice's Ok does: the city's buttons need the novice guide.
-        if (NoviceGuide.Instance == null)
-        {
-            UICityManager.Instance.CheckNovice();
-        }
-    }
-
     static void Click(string path)
     {
         Assert.True(UICamera.Click(NGUIScreen.Find(path)), path);

@@ -12,15 +12,6 @@ public class HeroTests
     const string Role = "MainUI/HeroDetailsPanel/EventReceiver/Role/";
     const string Main = "MainUI/HeroDetailsPanel/EventReceiver/MainProperty/";
 
-    public HeroTests()
-    {
-        // What the public notice's Ok does: the city's buttons need the novice guide.
-        if (NoviceGuide.Instance == null)
-        {
-            UICityManager.Instance.CheckNovice();
-        }
-    }
-
     static void Click(string path)
     {
         Assert.True(UICamera.Click(NGUIScreen.Find(path)), path);
@@ -150,7 +141,8 @@ public class HeroTests
         Assert.Equal("rune_gj_0", NGUIScreen.Find(Role + "Runes/0/Icon").GetComponent<UISprite>().spriteName);
         CloseHero();
 
-        OpenHero(1, 2);
+        // the mage's rune slot is empty
+        OpenHero(2, 2);
         Click(Main + "HeroAdvance/HeroUpgradeButton");
         Assert.EndsWith("镶嵌全部符文后才能进阶", BootedGame.Label("Global/NoticeBar"));
         CloseHero();

@@ -150,6 +150,9 @@ public class NoviceGuideTests
     [Fact]
     public void LevelUpPanelAnnouncesEachNewFeatureOnce()
     {
+        int level = PlayerSys.GetLevel();
+        int before = PlayerSys.GetBeforeLevel();
+        Assert.Equal(12, level);
         WithSetting("NewFeatures", "900,1100,1200,1500,1800", () =>
         {
             try
@@ -179,8 +182,8 @@ public class NoviceGuideTests
             finally
             {
                 UIManager.ClosePanel<LevelUpPanel>();
-                Receive(18, Level(12));
-                PlayerSys.SetBeforeLevel(12);
+                Receive(18, Level(level));
+                PlayerSys.SetBeforeLevel(before);
             }
         });
     }

@@ -96,7 +96,8 @@ public class QuestTests
         UICamera.Click(NGUIScreen.Find(Buttons + "RewardButton"));
         BootedGame.RunUntil(() => Row("DragQuestPanel", "强化3件装备") != null);
         Assert.Equal("日常任务", BootedGame.Label("MainUI/DragQuestPanel/EventReceiver/Title/Label"));
-        Assert.Equal("0 / 3", Text(Row("DragQuestPanel", "强化3件装备"), "Time"));
+        int upgraded = PlayerSys.GetEquipUpgradeCount(GlobalConfig.GetQuestReference(4));
+        Assert.Equal(upgraded + " / 3", Text(Row("DragQuestPanel", "强化3件装备"), "Time"));
         Transform row = Row("DragQuestPanel", "通关新手试炼3次");
         Assert.Equal("1 / 3", Text(row, "Time"));
 

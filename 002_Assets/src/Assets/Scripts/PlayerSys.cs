@@ -3522,6 +3522,7 @@ public static class PlayerSys
                 if (item == null)
                 {
                     item = new ClientItem(msg.rune.refid);
+                    role.Runes[msg.rune_index] = item;
                 }
                 else
                 {
