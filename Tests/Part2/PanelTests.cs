@@ -14,7 +14,7 @@ public class PanelTests
         UIManager.ShowPanel<OptionPanel>();
         BootedGame.Run(0.2f);
         Assert.Equal("艾莉娅", BootedGame.Label(Main + "/Name"));
-        Assert.Equal("350 / 2600", BootedGame.Label(Main + "/Property/Exp"));
+        Assert.Equal(PlayerSys.GetExp() + " / 2600", BootedGame.Label(Main + "/Property/Exp"));   // 350 at login, more after a won fight
         Assert.Null(NGUIScreen.Find("MainUI/OptionPanel/EventReceiver/ChangeHeadIcon"));
 
         UICamera.Click(NGUIScreen.Find(Main + "/ChangePhoto"));

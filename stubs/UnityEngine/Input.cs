@@ -90,13 +90,22 @@ namespace UnityEngine
         }
     }
 
-    // There is no physics world: casts hit nothing.
+    // There is no physics world: a ray hits only the model the host pointed at (PlayerLoop.PointAt), once.
     public static class Physics
     {
+        internal static GameObject Pointed_;
+
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
         {
             hitInfo = default(RaycastHit);
-            return false;
+            GameObject pointed = Pointed_;
+            Pointed_ = null;
+            if (pointed == null || !pointed.activeInHierarchy)
+            {
+                return false;
+            }
+            hitInfo.collider = pointed.GetComponent<Collider>() ?? pointed.AddComponent<Collider>();
+            return true;
         }
 
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float distance, int layerMask)

@@ -55,6 +55,22 @@ namespace UnityEngine
             return new GameObject(name, true, false);
         }
 
+        // A person's finger over the scene model of that tag and name: the next Physics.Raycast hits it. The scene's
+        // art is missing, so a model nobody made is a blank placeholder of the current scene.
+        public static GameObject PointAt(string tag, string name)
+        {
+            foreach (GameObject go in GameObject.FindGameObjectsWithTag(tag))
+            {
+                if (go.name == name)
+                {
+                    return Physics.Pointed_ = go;
+                }
+            }
+            GameObject model = new GameObject(name, true, false);
+            model.tag = tag;
+            return Physics.Pointed_ = model;
+        }
+
         // The next GUILayout.Button/Toggle with this text (in OnGUI) is pressed once.
         public static void PressGui(string text)
         {

@@ -2,6 +2,8 @@
 // first scene, runs frames, and reads a person's actions line by line from standard input or from the file given:
 //   click <path>          a click on the UI object at that path of the screen dump
 //   type <path> <text>    types text into the input field at that path
+//   tap <tag> <name>      a touch on the scene model of that tag and name (a building "FuncBuilding 7", a level
+//                         mark "Level 2"), given to what takes the touches that no UI widget took
 //   drag <path> <dx> <dy> drags the UI object at that path by (dx, dy) and lets it go over nothing
 //   wait <seconds>        lets the game run that long
 //   screen                prints the text screen dump (what is on screen)
@@ -43,6 +45,12 @@ public static class Program
                     if (!UICamera.Click(NGUIScreen.Find(parts[1])))
                     {
                         Out.WriteLine("nothing to click at " + parts[1]);
+                    }
+                    break;
+                case "tap":
+                    if (parts.Length < 3 || PlayerLoop.PointAt(parts[1], parts[2]) == null || !UICamera.Click(null))
+                    {
+                        Out.WriteLine("nothing to tap at " + line.Substring(4));
                     }
                     break;
                 case "type":
