@@ -100,7 +100,7 @@ namespace UnityEngine
             hitInfo = default(RaycastHit);
             GameObject pointed = Pointed_;
             Pointed_ = null;
-            if (pointed == null || !pointed.activeInHierarchy)
+            if (pointed == null || (!pointed.IsAsset_ && !pointed.activeInHierarchy))
             {
                 return false;
             }

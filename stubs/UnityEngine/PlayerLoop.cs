@@ -56,7 +56,7 @@ namespace UnityEngine
         }
 
         // A person's finger over the scene model of that tag and name: the next Physics.Raycast hits it. The scene's
-        // art is missing, so a model nobody made is a blank placeholder of the current scene.
+        // art is missing, so a model nobody made is a blank placeholder, kept out of the scene's own lookups.
         public static GameObject PointAt(string tag, string name)
         {
             foreach (GameObject go in GameObject.FindGameObjectsWithTag(tag))
@@ -66,7 +66,7 @@ namespace UnityEngine
                     return Physics.Pointed_ = go;
                 }
             }
-            GameObject model = new GameObject(name, true, false);
+            GameObject model = new GameObject(name, true, true);
             model.tag = tag;
             return Physics.Pointed_ = model;
         }

@@ -36,33 +36,32 @@ public class CityTests
         Assert.Equal(PlayerSys.GetName(), BootedGame.Label(Hud + "Top_Anchor/Tweener/PlayerInfo/Name"));
     }
 
-    // CameraCtrl hands the model under a click to OnMapModelClick; the engine stand-in's raycasts hit nothing (the
-    // scene is a blank placeholder), so the test hands it the models a raycast would have hit.
+    // A touch on a scene model reaches CameraCtrl (NGUI's fallThrough), whose ray hands it to OnMapModelClick.
+    static void Tap(string tag, object name)
+    {
+        PlayerLoop.PointAt(tag, name.ToString());
+        Assert.True(UICamera.Click(null));
+        BootedGame.Run(0.3f);
+    }
+
     [Fact]
     public void MapClicksFollowTheSectionAndBuildingRules()
     {
         BootedGame.Run(1f);
-        GameObject lockedSection = new GameObject("2") { tag = "Level" };
-        GameObject guild = new GameObject(((int)FuncBuildType.E_Build_Guild).ToString()) { tag = "FuncBuilding" };
-        GameObject colosseum = new GameObject(((int)FuncBuildType.E_Build_Colosseum).ToString()) { tag = "FuncBuilding" };
         try
         {
-            UICityManager.Instance.OnMapModelClick(lockedSection);
+            Tap("Level", 2);
             Assert.EndsWith(Global.GetSysNotice(100014), BootedGame.Label("Global/NoticeBar"));
 
-            UICityManager.Instance.OnMapModelClick(guild);
+            Tap("FuncBuilding", (int)FuncBuildType.E_Build_Guild);
             Assert.EndsWith(Global.GetSysNotice(500351), BootedGame.Label("Global/NoticeBar"));
 
-            UICityManager.Instance.OnMapModelClick(colosseum);
-            BootedGame.Run(0.3f);
+            Tap("FuncBuilding", (int)FuncBuildType.E_Build_Colosseum);
             Assert.NotNull(NGUIScreen.Find("MainUI/ChoiceBetweenArenaAndColosseumPanel/EventReceiver/Colosseum/OkButton"));
         }
         finally
         {
             UIManager.ClosePanel<ChoiceBetweenArenaAndColosseumPanel>();
-            UnityEngine.Object.DestroyImmediate(lockedSection);
-            UnityEngine.Object.DestroyImmediate(guild);
-            UnityEngine.Object.DestroyImmediate(colosseum);
             BootedGame.Run(2.5f);
         }
     }
