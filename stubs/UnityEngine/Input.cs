@@ -10,9 +10,12 @@ namespace UnityEngine
         F2 = 283
     }
 
-    // No keyboard or mouse here: keys are never down and the pointer rests at the origin.
+    // No keyboard or mouse here: a key is down only in the frame after the host pressed it (PlayerLoop.PressKey)
+    // and the pointer rests at the origin.
     public static class Input
     {
+        internal static readonly HashSet<KeyCode> Pressed_ = new HashSet<KeyCode>();
+
         public static Vector3 mousePosition
         {
             get { return Vector3.zero; }
@@ -20,12 +23,12 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key)
         {
-            return false;
+            return Pressed_.Contains(key);
         }
 
         public static bool GetKeyUp(KeyCode key)
         {
-            return false;
+            return Pressed_.Contains(key);
         }
 
         public static bool GetMouseButtonUp(int button)

@@ -15,6 +15,8 @@ namespace UnityEngine
     ///   Run(seconds, deltaTime)      frames until that much (unscaled) time has passed.
     ///   Reset()                      destroys everything, forgets scenes, timers and coroutines, zeroes Time (for tests).
     ///   PressGui(text)               the next GUILayout.Button/Toggle showing that text is pressed once (OnGUI test benches).
+    ///   PointAt(tag, name)           the next Physics.Raycast hits that scene model (a person's touch).
+    ///   PressKey(key)                the key is down (and up) in the next frame.
     ///   Roots                        the root objects of the scene, DontDestroyOnLoad ones included.
     ///   Logged                       every Debug message (type, text), for hosts and tests that watch the log.
     ///   ErrorCount                   how many errors and exceptions were logged since Reset.
@@ -71,6 +73,12 @@ namespace UnityEngine
             return Physics.Pointed_ = model;
         }
 
+        // A key pressed and let go: down (and up) in the next frame.
+        public static void PressKey(KeyCode key)
+        {
+            Input.Pressed_.Add(key);
+        }
+
         // The next GUILayout.Button/Toggle with this text (in OnGUI) is pressed once.
         public static void PressGui(string text)
         {
@@ -96,6 +104,7 @@ namespace UnityEngine
             Scene.RunLevelLoad();
             Scene.RunDestroys();
             Time.EndFrame();
+            Input.Pressed_.Clear();
             InFrame_ = false;
         }
 

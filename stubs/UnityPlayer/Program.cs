@@ -4,6 +4,7 @@
 //   type <path> <text>    types text into the input field at that path
 //   tap <tag> <name>      a touch on the scene model of that tag and name (a building "FuncBuilding 7", a level
 //                         mark "Level 2"), given to what takes the touches that no UI widget took
+//   key <name>            presses and lets go a key (Escape: the phone's back button)
 //   drag <path> <dx> <dy> drags the UI object at that path by (dx, dy) and lets it go over nothing
 //   wait <seconds>        lets the game run that long
 //   screen                prints the text screen dump (what is on screen)
@@ -52,6 +53,9 @@ public static class Program
                     {
                         Out.WriteLine("nothing to tap at " + line.Substring(4));
                     }
+                    break;
+                case "key":
+                    PlayerLoop.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[1], true));
                     break;
                 case "type":
                     if (!UICamera.Type(NGUIScreen.Find(parts[1]), parts.Length > 2 ? parts[2] : ""))

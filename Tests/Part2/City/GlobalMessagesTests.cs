@@ -50,7 +50,7 @@ public class GlobalMessagesTests
     [Fact]
     public void QuitDialogCancelClosesItAndOkQuits()
     {
-        Global.Instance.SendMessage("CheckQuit");   // what the Escape key does (Global.Update)
+        PlayerLoop.PressKey(KeyCode.Escape);        // the phone's back button (Global.Update)
         BootedGame.Run(0.1f);
         Assert.True(Shown(Quit + "/Ok") && Shown(Quit + "/Cancel"));
 
@@ -59,7 +59,7 @@ public class GlobalMessagesTests
         Assert.False(Shown(Quit));
         Assert.False(PlayerLoop.QuitRequested);
 
-        Global.Instance.SendMessage("CheckQuit");
+        PlayerLoop.PressKey(KeyCode.Escape);
         BootedGame.Run(0.1f);
         UICamera.Click(NGUIScreen.Find(Quit + "/Ok"));
         Assert.True(PlayerLoop.QuitRequested);   // Application.Quit (the stand-in only records it)
