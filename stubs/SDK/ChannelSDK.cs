@@ -50,11 +50,18 @@ public class ChannelSDK
         Debug.Log("ChannelSDK.HidePendant");
     }
 
-    /// <summary>渠道支付; 到账由渠道通知游戏服务器 (callbackUrl), 这里从不通知</summary>
+    /// <summary>支付成功的回调 (订单收据); 未支付不回调</summary>
+    public event System.Action<string> PaySucceeded;
+
+    /// <summary>渠道支付; 到账由渠道通知游戏服务器 (callbackUrl), 这里从不通知; 付了款 (SDKBilling.AnswerPaid) 才回调</summary>
     public void Pay(int price, string billNo, string callbackUrl, string roleId, string roleName,
         string serverId, string serverName, string receipt)
     {
         Debug.Log("ChannelSDK.Pay " + price + " bill " + billNo + ", role " + roleId + " " + roleName
             + ", server " + serverId + ": " + SDKBilling.Answer());
+        if (SDKBilling.AnswerPaid && PaySucceeded != null)
+        {
+            PaySucceeded(receipt);
+        }
     }
 }

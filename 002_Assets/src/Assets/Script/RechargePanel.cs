@@ -5,7 +5,7 @@ using proto;
 
 /// <summary>
 /// 充值: 当前VIP等级与到下一级还差的充值额, 充值档位列表(RechargeListItem); 点一档向服务器申请订单,
-/// 等待订单时显示loading, 订单回来后交给渠道SDK支付
+/// 等待订单时显示loading, 订单回来后交给渠道SDK支付; 特权按钮切到VIP礼包列表(UIVipListItem, 每个VIP等级一行)
 /// </summary>
 public class RechargePanel : UIPanelBehaviour
 {
@@ -17,6 +17,9 @@ public class RechargePanel : UIPanelBehaviour
     private UILabel NeedDeposit_;
     private UISlider VipBar_;
     private GameObject Loading_;
+    private GameObject RechargeList_;
+    private GameObject VipList_;
+    private UIGrid VipGrid_;
     private List<RechargeItem> Items_ = new List<RechargeItem>();
 
     protected override void OnAwake()
@@ -30,6 +33,12 @@ public class RechargePanel : UIPanelBehaviour
         NeedDeposit_ = tran.FindChild("Vip/Need").GetComponent<UILabel>();
         VipBar_ = tran.FindChild("Vip/Bar").GetComponent<UISlider>();
         Loading_ = tran.FindChild("Loading").gameObject;
+        RechargeList_ = tran.FindChild("List").gameObject;
+        VipList_ = tran.FindChild("VipList").gameObject;
+        VipGrid_ = tran.FindChild("VipList/Grid").GetComponent<UIGrid>();
+
+        UIBase privilege = new UIBase(tran.FindChild("PrivilegeButton"));
+        privilege.SetClickTrigger(OnPrivilegeClick);
 
         UIBase button = new UIBase(tran.FindChild("CloseButton"));
         button.SetClickTrigger(OnCloseClick);
@@ -38,6 +47,8 @@ public class RechargePanel : UIPanelBehaviour
     protected override void OnShow(params object[] args)
     {
         SetLoadingActive(false);
+        RechargeList_.SetActive(true);
+        VipList_.SetActive(false);
         ShowVip();
         ShowList();
     }
@@ -50,11 +61,13 @@ public class RechargePanel : UIPanelBehaviour
     protected override void OnRegEvent()
     {
         PlayerSys.EventOnRechargeSucess += PlayerSys_EventOnRechargeSucess;
+        PlayerSys.EventUpdateVip += PlayerSys_EventUpdateVip;
     }
 
     protected override void OnUnregEvent()
     {
         PlayerSys.EventOnRechargeSucess -= PlayerSys_EventOnRechargeSucess;
+        PlayerSys.EventUpdateVip -= PlayerSys_EventUpdateVip;
     }
 
     public void SetLoadingActive(bool active)
@@ -94,6 +107,43 @@ public class RechargePanel : UIPanelBehaviour
             button.SetClickTrigger(OnItemClick);
         }
         Grid_.Reposition();
+    }
+
+    // 有升级礼包的VIP等级, 每级一行
+    private void ShowVipList()
+    {
+        Global.ClearChild(VipGrid_.gameObject);
+        GameObject template = Global.GetUITemplate("UIVipListItem");
+        foreach (MiscReference level in GlobalConfig.GetVipLevelConfig())
+        {
+            if (level.level <= 0 || GlobalConfig.GetVipDailyByVipLevel(level.level) == null)
+            {
+                continue;
+            }
+            GameObject go = NGUITools.AddChild(VipGrid_.gameObject, template);
+            go.name = level.level.ToString();
+            go.AddComponent<UIVipListItem>().SetContent(level.level);
+        }
+        VipGrid_.Reposition();
+    }
+
+    private void OnPrivilegeClick()
+    {
+        bool showVip = !VipList_.activeSelf;
+        RechargeList_.SetActive(!showVip);
+        VipList_.SetActive(showVip);
+        if (showVip)
+        {
+            ShowVipList();
+        }
+    }
+
+    private void PlayerSys_EventUpdateVip(S2CVip.OperateType type)
+    {
+        if (VipList_.activeSelf)
+        {
+            ShowVipList();
+        }
     }
 
     private void OnItemClick()

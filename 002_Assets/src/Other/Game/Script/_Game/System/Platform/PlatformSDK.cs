@@ -12,4 +12,17 @@ public static class PlatformSDK
     /// 当前渠道的SDK: 角色上报、注销、返回键、手机绑定、支付
     /// </summary>
     public static ChannelSDK CurrentSDK = new ChannelSDK();
+
+    static PlatformSDK()
+    {
+        CurrentSDK.PaySucceeded += OnPaySucceeded;
+    }
+
+    /// <summary>
+    /// 渠道支付成功: 把订单收据交给服务器验证, 到账由服务器的 S2CRecharge (op 3) 通知
+    /// </summary>
+    static void OnPaySucceeded(string receipt)
+    {
+        PlayerSys.SendVerifyRecharge(receipt, PlatformID);
+    }
 }
