@@ -256,7 +256,7 @@ public class StrongestKingPanel : UIPanelBehaviour ,IFormationPanel
                     Time_.color = new Color(211f / 255f, 189f / 255f, 130f / 255f, 255f / 255f);
                 }
             }
-            else
+            else if (StrongestKingSys.time != 0)   // 服务器回应前不知下一轮的时间
             {
                 Time_.gameObject.SetActive(false);
             }
