@@ -30,6 +30,8 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         WindowsPlayer = 2,
+        OSXWebPlayer = 3,
+        WindowsWebPlayer = 5,
         IPhonePlayer = 8,
         Android = 11
     }
@@ -80,9 +82,10 @@ namespace UnityEngine
             get { return false; }
         }
 
+        // The web player (the QQ web platform's build): UNITY_PLATFORM=WindowsWebPlayer or OSXWebPlayer.
         public static bool isWebPlayer
         {
-            get { return false; }
+            get { return platform == RuntimePlatform.WindowsWebPlayer || platform == RuntimePlatform.OSXWebPlayer; }
         }
 
         public static int targetFrameRate { get; set; }

@@ -29,6 +29,13 @@ public static class Program
 
         PlayerLoop.LoadFirstScene("update", () => PlayerLoop.CreateSceneObject("UpdateResource").AddComponent<UpdateResource>());
         Run(1f);
+        if (Application.isWebPlayer)
+        {
+            // A web player (UNITY_PLATFORM=WindowsWebPlayer: the QQ web platform's build) is told its resource server
+            // by the page that holds it, once UpdateResource has found no built-in one for this platform.
+            Run(1f);
+            GameObject.Find("UpdateResource").SendMessage("OnDomains", "resourceserver=download.example&resourcepath=gameres/branch/android/");
+        }
 
         string line;
         while (!PlayerLoop.QuitRequested && (line = input.ReadLine()) != null)

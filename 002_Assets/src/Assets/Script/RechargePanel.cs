@@ -149,6 +149,12 @@ public class RechargePanel : UIPanelBehaviour
     private void OnItemClick()
     {
         RechargeItem item = Items_[int.Parse(UIEventTrigger.current.gameObject.name)];
+        if (Application.isWebPlayer)
+        {
+            // QQ 平台: 服务器下单, 页面的购买对话框付款 (PlatformSys)
+            PlatformSys.SendQQBuy(int.Parse(item.id), 1);
+            return;
+        }
         SetLoadingActive(true);
         PlayerSys.SendRequestNewBill(item.id, PlatformSDK.PlatformID);
     }

@@ -2471,6 +2471,10 @@ public static class PlayerSys
         }
         StoreSys.OnPlayerStoreSys(playerMsg);
         SendGetRechargeItem();
+        if (Application.isWebPlayer)
+        {
+            PlatformSys.SendGetYellowDailyPrize();  // QQ 平台: 黄钻每日礼包
+        }
 
         if (IsCompleteGuide(NoviceGuideDef.GuideType.CreateRole))
         {
