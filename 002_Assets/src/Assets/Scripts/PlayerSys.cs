@@ -3796,6 +3796,7 @@ public static class PlayerSys
         if (!msg.success)
         {
             Global.Instance.SetNotice(msg.err_msg);
+            return;
         }
 
         Player.levelup_prize_history.Clear();

@@ -404,7 +404,7 @@ public static class NetBase
 
                     var proHead = new MessageHead();
                     proHead.Parse(mSession.mProHeadBuf, 0, proHeadSize);
-                    mSession.mProHead.Pid = (byte)proHead.pid;
+                    mSession.mProHead.Pid = proHead.pid;
 
                     if (proHead.session_id != 0)
                     {

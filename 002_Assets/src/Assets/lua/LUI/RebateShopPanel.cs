@@ -80,6 +80,7 @@ public class RebateShopPanel : MonoBehaviour
         for (int i = 0; i < 6; i++)
         {
             mAwardList.Add(transform.FindChild("Content/" + i).gameObject);
+            UIEventListener.Get(mAwardList[i].transform.FindChild("ReceiveButton").gameObject).onClick = OnReceiveButtonClick;
         }
 
         PlayerSys.EventOnActivityState += AccountSys_EventOnActivityState;

@@ -21,6 +21,7 @@ public class RestrictionShopPanel : MonoBehaviour
         for (int i = 0; i < 6; i++)
         {
             mRestrictionList.Add(transform.FindChild("Content/" + i).gameObject);
+            UIEventListener.Get(mRestrictionList[i].transform.FindChild("BuyButton").gameObject).onClick = OnBuyButtonClick;
         }
 
         PlayerSys.EventUpdateItemMall += AccountSys_EventUpdateItemMall;

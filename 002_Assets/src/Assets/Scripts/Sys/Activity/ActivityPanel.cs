@@ -88,10 +88,14 @@ public class ActivityPanel : UIPanelBehaviour
         objFirstRechargePanel.SetActive(false);
 
         GameObject RebateShopPanel = tranRoot.Find("RebateShopPanel").gameObject;
+        RebateShopPanel.AddComponent<RebateShopPanel>();
         RebateShopPanel.SetActive(false);
+        PanelDic_.Add(ActivityPanelType.Activity_RebateShop.ToString(), RebateShopPanel);
 
         GameObject RestrictionShopPanel = tranRoot.Find("RestrictionShopPanel").gameObject;
         RestrictionShopPanel.SetActive(false);
+        RestrictionShopPanel.AddComponent<RestrictionShopPanel>();
+        PanelDic_.Add(ActivityPanelType.Activity_Restriction.ToString(), RestrictionShopPanel);
 
         GameObject PointsCustomizationPanel = tranRoot.Find("TreasuryPanel").gameObject;
         PointsCustomizationPanel.SetActive(false);
@@ -177,6 +181,11 @@ public class ActivityPanel : UIPanelBehaviour
         InitActivityItem(ActivityPanelType.Activity_SignIn);
         InitActivityItem(ActivityPanelType.Activity_BuyGold);
         InitActivityItem(ActivityPanelType.Activity_Treasure);
+        for (int i = 0; i < PlayerSys.GetActivityList().Count; i++)
+        {
+            InitActivityItem(ActivityPanelType.Activity_RebateShop, i);
+        }
+        InitActivityItem(ActivityPanelType.Activity_Restriction);
 
         ActivityList_.transform.parent.GetComponent<UIScrollView>().enabled = ActivityList_.transform.childCount > 3;
 
