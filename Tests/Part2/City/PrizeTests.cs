@@ -95,7 +95,7 @@ public class PrizeTests
             BootedGame.RunUntil(() => PlayerSys.GetNGSActivityList().Exists(a => a.id == 90 && a.level_size() == 1), 10f);
             BootedGame.Run(0.2f);
             Assert.Equal("icon_jb", NGUIScreen.Find(Prize + "Awards/0/Icon").GetComponent<UISprite>().spriteName);
-            Assert.Contains("8888", NGUIScreen.Dump());
+            Assert.Equal("8888", BootedGame.Label(Prize + "Awards/0/Num"));
         }
         finally
         {
