@@ -36,7 +36,7 @@ public class PrizeTests
         {
             PlayerSys.GetFirstDepositAward();
             BootedGame.RunUntil(() => PlayerSys.IsGetFirstDepositAward(), 10f);
-            Assert.EndsWith("首充礼包领取成功", BootedGame.Label("Global/NoticeBar"));
+            Assert.EndsWith(Global.GetSysNotice(500384), BootedGame.Label("Global/NoticeBar"));
         }
         finally
         {
