@@ -3,8 +3,8 @@
 // 商店货币（StoreItemReference.currency_type，名称为系统提示 3000 + 值）
 public enum CurrencyType
 {
-    CT_COLOSSEUM = 3,       // 角斗场积分
-    SKing = 6,              // 最强王者积分
+    CT_COLOSSEUM = 6,       // 角斗场积分（StoreNotice: 竞技场币）
+    SKing = 9,              // 最强王者积分（StoreNotice: 地苑币）
 }
 
 // 计时类型（PlayerSys.GetNextTime）
