@@ -177,6 +177,41 @@ public class StoreTests
         CheckStore<StrongestKingStorePanel>("StrongestKingStorePanel", "120", "icon_zqwz", "紫色符文x1", "地苑币不足");
     }
 
+    // Each special store's refresh asks its own consumption type's price (reference 2701, 3101, 3201); the abysm store
+    // refreshes as many times a day as that type has rows.
+    [Fact]
+    public void SpecialStoreRefreshesAskTheirOwnPrice()
+    {
+        int abysmTimes = AbysmSys.StoreResetTimes;
+        try
+        {
+            AbysmSys.StoreResetTimes = 0;
+            Refresh<AbysmStorePanel>("AbysmStorePanel", "是否花费30钻石重置商店？");
+            Refresh<ColosseumStorePanel>("ColosseumStorePanel", "是否花费30钻石刷新商店？");
+            Refresh<StrongestKingStorePanel>("StrongestKingStorePanel", "是否花费30钻石刷新商店？");
+            AbysmSys.StoreResetTimes = 1;
+            UIManager.ShowPanel<AbysmStorePanel>();
+            BootedGame.Run(0.3f);
+            Click("MainUI/AbysmStorePanel/EventReceiver/Panel/RefreshButton");
+            Assert.EndsWith("今日深渊商店刷新次数已用完", BootedGame.Label("Global/NoticeBar"));
+            Click("MainUI/AbysmStorePanel/EventReceiver/Panel/CloseButton");
+        }
+        finally
+        {
+            AbysmSys.StoreResetTimes = abysmTimes;
+        }
+    }
+
+    static void Refresh<T>(string name, string ask) where T : UIPanelBehaviour
+    {
+        UIManager.ShowPanel<T>();
+        BootedGame.Run(0.3f);
+        Click("MainUI/" + name + "/EventReceiver/Panel/RefreshButton");
+        Assert.EndsWith(ask, BootedGame.Label("Global/Anchor/UINotice/Label"));
+        Click("Global/Anchor/UINotice/Cancel");
+        Click("MainUI/" + name + "/EventReceiver/Panel/CloseButton");
+    }
+
     static void CheckStore<T>(string name, string balance, string icon, string dearest, string notice) where T : UIPanelBehaviour
     {
         string root = "MainUI/" + name + "/EventReceiver/";
