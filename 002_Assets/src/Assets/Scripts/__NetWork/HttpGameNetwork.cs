@@ -37,6 +37,7 @@ public class HttpGameNetwork : MonoBehaviour
         QuestSys.Init();
         PackageSys.Init();
         ChatSys.Init();
+        AbysmSys.RegisterMsg();
     }
 
     static void OnS2CSystem(int pid, string sessionId, byte[] msg, int size)

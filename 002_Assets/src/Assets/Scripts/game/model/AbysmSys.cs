@@ -196,7 +196,7 @@ public static class AbysmSys
         ClientRole r = ClientRole.Clone(origin);
         r.RoleIndex = ar.refid;
         r.Rage = ar.rage;
-        if (Utility.GetValueByRate(r.MaxHp, ar.hppercent) > 0)
+        if (Utility.GetValueByRate(r.MaxHp, ar.hppercent) > r.MaxHp)
         {
             r.Hp = r.MaxHp;
         }
@@ -214,7 +214,7 @@ public static class AbysmSys
     {
         proto.RefsRole role = new proto.RefsRole();
         role.refid = ar.refid;
-        if (ar.hppercent > 0)
+        if (ar.hppercent > FullHpRate)
         {
             role.hppercent = FullHpRate;
         }
