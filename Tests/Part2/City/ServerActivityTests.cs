@@ -32,7 +32,7 @@ public class ServerActivityTests
             Assert.Equal(0.1f, NGUIScreen.Find(Panel + "Content/List/Table/1/Slider").GetComponent<UISlider>().value, 3);
 
             UICamera.Click(NGUIScreen.Find(Panel + "LastButton"));
-            Assert.EndsWith("暂无往期活动", BootedGame.Label("Global/NoticeBar"));
+            Assert.EndsWith(Global.GetSysNotice(8003), BootedGame.Label("Global/NoticeBar"));
             UICamera.Click(NGUIScreen.Find(Panel + "RechargeButton"));
             BootedGame.Run(0.3f);
             Assert.NotNull(NGUIScreen.Find("MainUI/RechargePanel/EventReceiver/List/Grid/0"));
