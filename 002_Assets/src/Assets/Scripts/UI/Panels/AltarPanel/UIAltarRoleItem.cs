@@ -16,6 +16,15 @@ public class UIAltarRoleItem : MonoBehaviour
 
     void Awake()
     {
+        if (Role_ == null)
+        {
+            Init();
+        }
+    }
+
+    // 列表在界面隐藏时也会刷新（AltarPanel 关着时收到使用道具的消息）：未激活的物体不调 Awake，在这里先找子节点
+    private void Init()
+    {
         Role_ = new UIRole(transform.FindChild("Role"));
         Name_ = transform.FindChild("Name").GetComponent<UILabel>();
         Count_ = transform.FindChild("Bar/Count").GetComponent<UILabel>();
@@ -28,6 +37,10 @@ public class UIAltarRoleItem : MonoBehaviour
 
     public void SetInformation(AltarListItem item)
     {
+        if (Role_ == null)
+        {
+            Init();
+        }
         Item_ = item;
         Name_.text = Global.GetRoleName(item.Reference);
 
