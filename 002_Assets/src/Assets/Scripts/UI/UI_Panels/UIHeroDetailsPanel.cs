@@ -231,9 +231,7 @@ public class HeroStarUpPanel
                         return;
                     }
                     SectionReference sectionRef = GlobalConfig.GetSectionReference(mapRef.section);
-                    MapReference curMapRef = GlobalConfig.GetMapReference(MapList_[index].section);
-                    SectionReference nextSectionRef = GlobalConfig.GetSectionReferenceByIndex(sectionRef.s_type, curMapRef.index);
-                    UIManager.ShowPanel<DungeonPanel>(new object[] { nextSectionRef, MapList_[index] });
+                    UIManager.ShowPanel<DungeonPanel>(new object[] { sectionRef, MapList_[index] });
                 }
                 break;
             case (int)NEED_SYS_TYPE.NST_ARENA:
