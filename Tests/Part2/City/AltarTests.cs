@@ -87,6 +87,33 @@ public class AltarTests
         }
     }
 
+    // a hero without enough souls: the preview (AltarHeroPanel) of his skills, souls for the star and stats
+    [Fact]
+    public void AHeroNotOwnedShowsItsSkillsSoulsAndStats()
+    {
+        const string Hero = "MainUI/AltarHeroPanel/EventReceiver/MainProperty/";
+        OpenAltar();
+        try
+        {
+            Assert.Equal("骑士", Text(Altar + "Main/Mid/List/Grid/4/Name"));
+            Click(Altar + "Main/Mid/List/Grid/4");
+            Assert.Equal("骑士", BootedGame.Label("MainUI/AltarHeroPanel/EventReceiver/Role/Name/NameLabel"));
+            Assert.Equal("icon_x", NGUIScreen.Find("MainUI/AltarHeroPanel/EventReceiver/Role/Stars/1").GetComponent<UISprite>().spriteName);
+            Assert.Equal("旋风斩", BootedGame.Label(Hero + "SkillLevelUp/SkillInfo/NameLabel"));
+            Click(Hero + "PackageTable/1");
+            Assert.Equal("0/30", BootedGame.Label(Hero + "HeroStarUp/NumLabel"));
+            Click(Hero + "PackageTable/2");
+            Assert.Equal("1500", BootedGame.Label(Hero + "DetailProperty/List/Grid/Content/BaseProperty/Hp/Property"));
+            Click(Hero + "CloseButton");
+            Assert.Null(NGUIScreen.Find(Hero + "CloseButton"));
+        }
+        finally
+        {
+            UIManager.ClosePanel<AltarHeroPanel>();
+            CloseAltar();
+        }
+    }
+
     [Fact]
     public void TenGoldCallsAskForTheGoldAndForCallsLeftToday()
     {

@@ -3,7 +3,7 @@ using UIElements;
 using proto;
 
 /// <summary>
-/// 祭坛英雄列表的一项: 已有的英雄点开英雄详情; 未拥有的显示魂魄进度, 魂魄够了点击合成, 不够则查看魂魄掉落
+/// 祭坛英雄列表的一项: 已有的英雄点开英雄详情; 未拥有的显示魂魄进度, 魂魄够了点击合成, 不够则打开英雄预览 AltarHeroPanel
 /// </summary>
 public class UIAltarRoleItem : MonoBehaviour
 {
@@ -79,11 +79,7 @@ public class UIAltarRoleItem : MonoBehaviour
             return;
         }
 
-        ClientRoleFragment soul = new ClientRoleFragment();
-        soul.Id = Item_.GetId();
-        soul.Reference = Item_.Reference;
-        soul.Count = Item_.GetCount();
-        soul.Index = PackageSys.GetFirstIndex(fragment.id);
-        UICityManager.Instance.ShowUpgradePanel(UpgradePanel._ShowType.NotHaveHeroFragment, -1, 0, null, false, soul);
+        // 魂魄不够: 英雄预览（技能、升星所需魂魄、详细属性）
+        UIManager.ShowPanel<AltarHeroPanel>(Item_.GetId());
     }
 }
