@@ -39,6 +39,7 @@ public class AltarTests
 
     static void CloseAltar()
     {
+        BootedGame.RunUntil(() => NGUIScreen.Find(Altar + "Main/Right/CloseButton") != null, 3f);
         Click(Altar + "Main/Right/CloseButton");
         Assert.Null(NGUIScreen.Find(Altar + "Main/Right/CloseButton"));
     }
@@ -106,6 +107,10 @@ public class AltarTests
             Assert.Equal("1500", BootedGame.Label(Hero + "DetailProperty/List/Grid/Content/BaseProperty/Hp/Property"));
             Click(Hero + "CloseButton");
             Assert.Null(NGUIScreen.Find(Hero + "CloseButton"));
+            BootedGame.Run(1.2f);                                // back on the altar, which takes clicks again
+            Click(Altar + "Main/Right/WorshipButton");
+            Assert.Equal("2700", BootedGame.Label(Altar + "Worship/Ten/TenLabel/Label"));
+            Click(Altar + "Worship/Black");
         }
         finally
         {

@@ -60,12 +60,12 @@ public class UIPanelBehaviour : MonoBehaviour
         OnActiveAnimationFinished();
     }
 
-    // 从别的界面返回时重新显示，沿用打开时的数据
+    // 从别的界面返回时重新显示，沿用打开时的数据；OnReShow 重置了按钮时同样等 OnCheckDelay（如祭坛的关闭按钮）
     public IEnumerator ReShow()
     {
         SetActive(true);
         OnReShow();
-        yield break;
+        yield return StartCoroutine(OnCheckDelay());
     }
 
     public IEnumerator Close()
