@@ -41,6 +41,10 @@ public class FormationTests
             Click(Main + "Information/Monsterinformation/FightButton");
             Assert.Equal(new[] { "法师", "剑士", "弓手", "", "" }, LineUp());
             Assert.Equal("开始战斗", BootedGame.Label(Formation + "Fight/Label"));
+            Click(Formation + "Enemy/2");                       // an enemy's card (HeroNotice)
+            Assert.Equal(BootedGame.Label(Formation + "Enemy/2/Hero/Name"), BootedGame.Label("MainUI/TopPanel/HeroNotice/Name"));
+            Assert.NotEqual("", BootedGame.Label("MainUI/TopPanel/HeroNotice/Name"));
+            Click("MainUI/TopPanel/HeroNotice/CloseButton");
 
             // 剑士 taken off: a fight without him asks first
             Click(Formation + "Player/1");
