@@ -103,6 +103,11 @@ public class AltarTests
             Assert.Equal("旋风斩", BootedGame.Label(Hero + "SkillLevelUp/SkillInfo/NameLabel"));
             Click(Hero + "PackageTable/1");
             Assert.Equal("0/30", BootedGame.Label(Hero + "HeroStarUp/NumLabel"));
+            Assert.Equal("哥布林首领", BootedGame.Label(Hero + "HeroStarUp/MapInfo/0/NameLabel"));
+            Click(Hero + "HeroStarUp/MapInfo/0");                // where his souls drop: the chapter map at that map
+            Assert.Equal("第一章", BootedGame.Label("MainUI/DungeonPanel/EventReceiver/Main/Titletext"));
+            Assert.True(NGUIScreen.Find("MainUI/DungeonPanel/EventReceiver/Main/Monsterlist/2").transform.FindChild("Arrows").gameObject.activeSelf);
+            Click("MainUI/DungeonPanel/EventReceiver/Main/Close");
             Click(Hero + "PackageTable/2");
             Assert.Equal("1500", BootedGame.Label(Hero + "DetailProperty/List/Grid/Content/BaseProperty/Hp/Property"));
             Click(Hero + "CloseButton");

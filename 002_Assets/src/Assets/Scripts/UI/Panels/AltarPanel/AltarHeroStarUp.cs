@@ -184,9 +184,7 @@ public class AltarHeroStarUp
 
                     proto.SectionReference sectionReference = GlobalConfig.GetSectionReference(map.section);
 
-                    MapReference ref1 = GlobalConfig.GetMapReference(MapList_[index].section);
-                    proto.SectionReference sectionReference1 = GlobalConfig.GetSectionReferenceByIndex(sectionReference.s_type, ref1.index);
-                    UIManager.ShowPanel<DungeonPanel>(sectionReference1, MapList_[index]);
+                    UIManager.ShowPanel<DungeonPanel>(sectionReference, MapList_[index]);
                 }
                 break;
             case (int)SpecialHeroFragmentDesc.SHFD_ARENA:
