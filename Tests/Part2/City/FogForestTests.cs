@@ -119,7 +119,7 @@ public class FogForestTests
             Assert.Equal("head_101", Sprite("MainUI/FormationPanel/EventReceiver/Formation/Player/1/Hero/Icon"));
             Assert.Equal("head_102", Sprite("MainUI/FormationPanel/EventReceiver/Formation/Player/2/Hero/Icon"));
             Click("MainUI/FormationPanel/EventReceiver/Formation/Fight");
-            Assert.Equal("还有英雄没有上阵，确定出战吗？", NGUIText.StripSymbols(BootedGame.Label("Global/Anchor/UINotice/Label")));
+            Assert.Equal(Global.GetSysNotice(500347), NGUIText.StripSymbols(BootedGame.Label("Global/Anchor/UINotice/Label")));
             Click("Global/Anchor/UINotice/Ok");
             BootedGame.RunUntil(() => NGUIScreen.Find("DungeonUI/BasePanel/Top_Anchor/ActionBar/Player/1/Icon") != null);
             Assert.Equal(BattleType.FogForest, BattleSys.CurBattleType);

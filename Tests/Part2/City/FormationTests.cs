@@ -51,7 +51,7 @@ public class FormationTests
             Assert.Equal(new[] { "法师", "", "弓手", "", "" }, LineUp());
             Assert.Equal(-1, PlayerSys.GetRole(0).BattleIndex);
             Click(Formation + "Fight");
-            Assert.Equal("还有英雄没有上阵，确定开始战斗吗？", NGUIText.StripSymbols(BootedGame.Label("Global/Anchor/UINotice/Label")));
+            Assert.Equal(Global.GetSysNotice(500347), NGUIText.StripSymbols(BootedGame.Label("Global/Anchor/UINotice/Label")));
             Click("Global/Anchor/UINotice/Cancel");
 
             // put back from the list, in the first empty slot
