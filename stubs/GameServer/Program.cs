@@ -18,6 +18,8 @@ public static class Program
 {
     static ReplyScript Script_;
     static readonly object Lock_ = new object();
+    static NetworkStream PvpStream_;           // the PvP client's connection, where pushed messages go
+    static int PushRound_;                     // a 'drop' request starts a new round: older waiting pushes go
     const int SessionId = 1;
 
     public static int Main(string[] args)
@@ -79,7 +81,9 @@ public static class Program
 
         MemoryStream answer = new MemoryStream();
         answer.Write(new byte[4], 0, 4);
-        foreach (Reply reply in Handle(head.pid, body, dataOffset, body.Length - dataOffset))
+        List<Reply> replies = Handle(head.pid, body, dataOffset, body.Length - dataOffset);
+        Push(replies.FindAll(r => r.Push));
+        foreach (Reply reply in replies.FindAll(r => !r.Push))
         {
             MessageHead replyHead = new MessageHead();
             replyHead.pid = reply.Id;
@@ -105,27 +109,83 @@ public static class Program
     {
         NetworkStream stream = client.GetStream();
         Log("pvp client connected");
+        PvpStream_ = stream;
         while (true)
         {
             byte[] header = ReadExactly(stream, 8);
             if (header == null)
             {
                 Log("pvp client left");
+                if (PvpStream_ == stream)
+                {
+                    PvpStream_ = null;
+                }
                 return;
             }
             int size = BitConverter.ToInt32(header, 0);
             int id = BitConverter.ToInt32(header, 4);
             byte[] data = ReadExactly(stream, size - 8);
-            foreach (Reply reply in Handle(id, data, 0, data.Length))
+            List<Reply> replies = Handle(id, data, 0, data.Length);
+            foreach (Reply reply in replies.FindAll(r => !r.Push && r.After <= 0))
             {
-                byte[] message = Bytes(reply.Message);
-                byte[] packet = new byte[message.Length + 8];
-                Array.Copy(BitConverter.GetBytes(packet.Length), packet, 4);
-                Array.Copy(BitConverter.GetBytes(reply.Id), 0, packet, 4, 4);
-                Array.Copy(message, 0, packet, 8, message.Length);
-                stream.Write(packet, 0, packet.Length);
+                SendPvp(stream, reply);
             }
+            Push(replies.FindAll(r => r.Push || r.After > 0));
         }
+    }
+
+    // Sends the pushed replies on the PvP connection in their order, each when its time after the request has come.
+    static void Push(List<Reply> replies)
+    {
+        if (replies.Count == 0)
+        {
+            return;
+        }
+        DateTime start = DateTime.Now;
+        int round = PushRound_;
+        new Thread(() =>
+        {
+            foreach (Reply reply in replies)
+            {
+                TimeSpan wait = start.AddSeconds(reply.After) - DateTime.Now;
+                if (wait > TimeSpan.Zero)
+                {
+                    Thread.Sleep(wait);
+                }
+                if (round != PushRound_)
+                {
+                    return;
+                }
+                NetworkStream stream = PvpStream_;
+                if (stream == null)
+                {
+                    Log("no pvp client for " + reply.Id);
+                    continue;
+                }
+                try
+                {
+                    SendPvp(stream, reply);
+                }
+                catch (Exception e)
+                {
+                    Log("pvp push failed: " + e.Message);
+                }
+            }
+        }) { IsBackground = true }.Start();
+    }
+
+    static void SendPvp(NetworkStream stream, Reply reply)
+    {
+        byte[] message = Bytes(reply.Message);
+        byte[] packet = new byte[message.Length + 8];
+        Array.Copy(BitConverter.GetBytes(packet.Length), packet, 4);
+        Array.Copy(BitConverter.GetBytes(reply.Id), 0, packet, 4, 4);
+        Array.Copy(message, 0, packet, 8, message.Length);
+        lock (stream)
+        {
+            stream.Write(packet, 0, packet.Length);
+        }
+        Log("pvp " + reply.Id + " " + reply.Message.GetType().Name);
     }
 
     static List<Reply> Handle(int id, byte[] buf, int offset, int len)
@@ -135,6 +195,11 @@ public static class Program
         ProtoMessage request = null;
         lock (Lock_)
         {
+            if (Script_.Drops.Contains(id))
+            {
+                PushRound_++;
+                Log("waiting pushes dropped");
+            }
             if (Script_.RequestTypes.TryGetValue(id, out type))
             {
                 request = (ProtoMessage)Activator.CreateInstance(type);

@@ -4,6 +4,9 @@
 //                                                answers of every file, in file name order)
 //   on <request id> <request message> { field: value }   ... only the requests whose (scalar) fields have these values
 //   reply <id> <message> { field: value  sub { ... }  list: 1  list: 2 }
+//   push <id> <message> { ... } [after <seconds>]   sent on the PvP connection, whichever connection the request
+//                                                came on (the server's own news: a match found, the fight's turns)
+//   drop                                         this request drops the pushes still waiting (a cancelled match)
 // A repeated field is written once per element; enums by name; strings in double quotes; '#' starts a comment.
 using System;
 using System.Collections;
@@ -20,6 +23,8 @@ public class Reply
     public ProtoMessage Message;
     public ProtoMessage When;                  // the request fields this reply waits for (null: any request)
     public List<FieldInfo> WhenFields;
+    public bool Push;                          // sent on the PvP connection
+    public float After;                        // seconds after the request
 
     public bool Answers(ProtoMessage request)
     {
@@ -42,6 +47,7 @@ public class ReplyScript
 {
     public readonly Dictionary<int, Type> RequestTypes = new Dictionary<int, Type>();
     public readonly Dictionary<int, List<Reply>> Replies = new Dictionary<int, List<Reply>>();
+    public readonly HashSet<int> Drops = new HashSet<int>();
 
     readonly List<string> Tokens_ = new List<string>();
     int Pos_;
@@ -69,7 +75,7 @@ public class ReplyScript
                 {
                     script.Replies[request] = new List<Reply>();
                 }
-                if (script.Peek() != null && script.Peek() != "on" && script.Peek() != "reply")
+                if (script.Peek() != null && script.Peek() != "on" && script.Peek() != "reply" && script.Peek() != "push" && script.Peek() != "drop")
                 {
                     script.RequestTypes[request] = MessageType(script.Next());
                 }
@@ -83,13 +89,23 @@ public class ReplyScript
                     script.ReadFields(when, whenFields);
                 }
             }
-            else if (word == "reply" && request >= 0)
+            else if (word == "drop" && request >= 0)
+            {
+                script.Drops.Add(request);
+            }
+            else if ((word == "reply" || word == "push") && request >= 0)
             {
                 Reply reply = new Reply();
+                reply.Push = word == "push";
                 reply.Id = int.Parse(script.Next());
                 reply.Message = (ProtoMessage)Activator.CreateInstance(MessageType(script.Next()));
                 script.Expect("{");
                 script.ReadFields(reply.Message);
+                if (script.Peek() == "after")
+                {
+                    script.Next();
+                    reply.After = float.Parse(script.Next(), CultureInfo.InvariantCulture);
+                }
                 reply.When = when;
                 reply.WhenFields = whenFields;
                 script.Replies[request].Add(reply);

@@ -38,6 +38,8 @@ public class HttpGameNetwork : MonoBehaviour
         PackageSys.Init();
         ChatSys.Init();
         AbysmSys.RegisterMsg();
+        ArenaSys.RegisterMsg();
+        ColosseumSys.RegisterMsg();
     }
 
     static void OnS2CSystem(int pid, string sessionId, byte[] msg, int size)

@@ -415,6 +415,7 @@ public class ArenaSys
         {
             DefenceRoles[newIndex] = role;
         }
+        SetDefensePower();
 
         PlayerSys.RaiseBattleIndexChangedEvent(ArenaDefenceTeamFunctionId, role.RoleIndex, oldIndex, newIndex);
     }
