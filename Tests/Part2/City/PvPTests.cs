@@ -7,8 +7,8 @@ using Xunit;
 // handler 204, joined in HttpGameNetwork.Start), Play -> PVPManager.EnterPvP -> PvPNetworkService over
 // NetworkProcessor/TcpSocket to the PvP port (login 2000), the match asked on the main server, CombatLoadingPanel's
 // countdown and VS screen, the fight fed by the server's results and commands, pvp chat (UIDialogInDungeon) and the
-// evaluation (OnlinePVPEvaluation). The colosseum opens at level 18: the tests raise the sample player's level for
-// their time. The server's replies are stubs/GameServer/replies/sample/pvp.txt.
+// evaluation (OnlinePVPEvaluation). The colosseum opens at level 18: the tests open it to the level-12 sample player
+// for their time. The server's replies are stubs/GameServer/replies/sample/pvp.txt.
 [Collection("city")]
 public class PvPTests
 {
@@ -26,15 +26,15 @@ public class PvPTests
         return NGUIScreen.Find(path) != null;
     }
 
-    // Runs the test as a level-20 player with the colosseum open and its team of five; puts everything back after.
+    // Runs the test with the colosseum open to the player (its level 18 lowered to the player's own) and its team
+    // of five; puts everything back after.
     static void InColosseum(Action test)
     {
-        int level = PlayerInfo.Instance.Level;
-        int beforeLevel = PlayerSys.GetBeforeLevel();
+        NewFeaturesInfo open = Global.NewFeaturesInfoList[NoviceGuideDef.GuideType.RandomFightting];
+        int needLevel = open.NeedLevel;
         int[] counters = { ColosseumSys.ColosseumScore, ColosseumSys.ColosseumTimes, ColosseumSys.FightTimes, ColosseumSys.WinTimes };
         ClientRole fifth = ColosseumSys.Roles[4];
-        PlayerInfo.Instance.Level = 20;
-        PlayerSys.SetBeforeLevel(20);                          // no level-up panel after the fight
+        open.NeedLevel = PlayerSys.GetLevel();
         try
         {
             ArenaTests.OpenChooser();
@@ -63,8 +63,7 @@ public class PvPTests
                     Click(close);
                 }
             }
-            PlayerInfo.Instance.Level = level;
-            PlayerSys.SetBeforeLevel(beforeLevel);
+            open.NeedLevel = needLevel;
             ColosseumSys.ColosseumScore = counters[0];
             ColosseumSys.ColosseumTimes = counters[1];
             ColosseumSys.FightTimes = counters[2];
@@ -154,6 +153,24 @@ public class PvPTests
             Click(Panel + "CloseButton");
             Assert.False(PvPNetworkService.Instance.Connected);
         });
+    }
+
+    [Fact]
+    public void WithItsThreeFightsUsedPlayAsksForAResetThatGivesThemBack()
+    {
+        int gold = PackageSys.GetGold();
+        int coins = PackageSys.GetCoins();
+        InColosseum(() =>
+        {
+            ColosseumSys.ColosseumTimes = 3;
+            Click(Panel + "Main/PlayButton");
+            Assert.Equal("今日角斗场次数已用完，是否花费50钻石重置？", NGUIText.StripSymbols(BootedGame.Label("Global/Anchor/UINotice/Label")));
+            Assert.False(PVPManager.Instance.IsMatching);
+            Click("Global/Anchor/UINotice/Ok");
+            BootedGame.RunUntil(() => BootedGame.Label(Panel + "Main/Times") == "3/3");
+            Assert.Equal(coins - 50, PackageSys.GetCoins());
+        });
+        PackageSys.SetMoney(gold, coins);
     }
 
     [Fact]

@@ -124,23 +124,24 @@ public class TcpSocket : ISocket
     /// </summary>
     private void ReceiveMessage()
     {
+        Socket socket = this.NativeSocket_;     // DisConnect (main thread) may set NativeSocket_ to null meanwhile
         while (true)
         {
-            if (!this.NativeSocket_.Connected)
+            if (!socket.Connected)
             {
-                this.NativeSocket_.Close();
+                socket.Close();
                 this.SocketEventReceiver_.OnCloseSocket();
                 break;
             }
             try
             {
                 byte[] buffer = new byte[2048];
-                int bufferSize = this.NativeSocket_.Receive(buffer);
+                int bufferSize = socket.Receive(buffer);
                 //大小不正确则认为是服务器主动停服.
                 if (bufferSize <= 0)
                 {
                     // 中断和服务器的连接
-                    this.NativeSocket_.Close();
+                    socket.Close();
                     this.SocketEventReceiver_.OnCloseSocket();
                     this.NativeSocket_ = null;
                     break;
@@ -155,7 +156,7 @@ public class TcpSocket : ISocket
                 UnityEngine.Debug.LogException(e);
                 UnityEngine.Debug.LogWarning("there is have occur some error");
                 // 中断和服务器的连接
-                this.NativeSocket_.Close();
+                socket.Close();
                 this.SocketEventReceiver_.OnCloseSocket();
                 break;
             }
