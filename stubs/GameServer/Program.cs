@@ -3,7 +3,8 @@
 //   main server (NetBase/HttpGameNetwork): one request per connection,
 //     request  [int32 total size][byte head size][MessageHead][message]
 //     answer   [int32 total size] then per message [byte head size][MessageHead][int16 size][message]
-//   PvP server (NetworkProcessor): a lasting connection of [int32 size incl. header][int32 id][message] packets.
+//   PvP server (NetworkProcessor): a lasting connection of [int32 size incl. header][int32 id][message] packets;
+//     the script's 'push' replies (to a request on either server) go on it, when their time has come.
 // Usage: GameServer <reply script> [main port] [pvp port]
 //        GameServer --encode <message> <text file> <output file>   (e.g. the reference data, ReferenceManager)
 using System;
