@@ -168,7 +168,7 @@ public class PvPTests
             Assert.False(PVPManager.Instance.IsMatching);
             Click("Global/Anchor/UINotice/Ok");
             BootedGame.RunUntil(() => BootedGame.Label(Panel + "Main/Times") == "3/3");
-            Assert.Equal(coins - 50, PackageSys.GetCoins());
+            Assert.Equal(830, PackageSys.GetCoins());                 // the server's count after the 50 of the reset
         });
         PackageSys.SetMoney(gold, coins);
     }

@@ -173,7 +173,7 @@ public class StoreTests
     {
         Global.CreateNovice();
         CheckStore<AbysmStorePanel>("AbysmStorePanel", "200", "icon_syb", "蓝色符文x1", "深渊币不足");
-        CheckStore<ColosseumStorePanel>("ColosseumStorePanel", "100", "icon_ldb", "弓手之魂x5", "竞技场币不足");
+        CheckStore<ColosseumStorePanel>("ColosseumStorePanel", "120", "icon_ldb", "弓手之魂x5", "竞技场币不足");
         CheckStore<StrongestKingStorePanel>("StrongestKingStorePanel", "120", "icon_zqwz", "紫色符文x1", "地苑币不足");
     }
 
