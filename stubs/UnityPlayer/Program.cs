@@ -9,6 +9,10 @@
 //   wait <seconds>        lets the game run that long
 //   screen                prints the text screen dump (what is on screen)
 //   quit                  ends the run
+//   gui <text>            presses the OnGUI button or toggle showing that text (the first one in drawing order)
+// With --bench first, the first scene holds the battle effect test bench (EditorSupport.BattleController) instead,
+// with five blank characters on each side as its editor window placed them (their art is missing); its screen also
+// lists where the characters stand.
 using System;
 using System.Globalization;
 using System.IO;
@@ -23,11 +27,23 @@ public static class Program
 
     public static int Main(string[] args)
     {
+        bool bench = args.Length > 0 && args[0] == "--bench";
+        if (bench)
+        {
+            args = args.Length > 1 ? new[] { args[1] } : new string[0];
+        }
         TextReader input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
         // What the game itself writes to System.Console goes to the player log, as in Unity.
         Console.SetOut(new StreamWriter(Console.OpenStandardError()) { AutoFlush = true });
 
-        PlayerLoop.LoadFirstScene("update", () => PlayerLoop.CreateSceneObject("UpdateResource").AddComponent<UpdateResource>());
+        if (bench)
+        {
+            StartBench();
+        }
+        else
+        {
+            PlayerLoop.LoadFirstScene("update", () => PlayerLoop.CreateSceneObject("UpdateResource").AddComponent<UpdateResource>());
+        }
         Run(1f);
         if (Application.isWebPlayer)
         {
@@ -83,6 +99,19 @@ public static class Program
                     continue;
                 case "screen":
                     Out.Write(NGUIScreen.Dump());
+                    if (bench)
+                    {
+                        foreach (GameObject go in PlayerLoop.Roots)
+                        {
+                            if (go.name.StartsWith("Left") || go.name.StartsWith("Right"))
+                            {
+                                Out.WriteLine(go.name + "  at " + go.transform.position);
+                            }
+                        }
+                    }
+                    break;
+                case "gui":
+                    PlayerLoop.PressGui(parts.Length > 1 ? line.Substring(4) : "");
                     break;
                 case "quit":
                     return 0;
@@ -93,6 +122,23 @@ public static class Program
             Run(0.2f);
         }
         return 0;
+    }
+
+    static void StartBench()
+    {
+        PlayerLoop.LoadFirstScene("bench", () =>
+        {
+            GameObject camera = PlayerLoop.CreateSceneObject("Main Camera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            EditorSupport.BattleController.Setup();
+        });
+        PlayerLoop.Frame(FrameTime);
+        for (int i = 1; i <= 5; i++)
+        {
+            EditorSupport.BattleController.Instance.SetLeftCharacter(PlayerLoop.CreateSceneObject("Left" + i), ScriptableObject.CreateInstance<ZalbeVik.Moblie.Character>());
+            EditorSupport.BattleController.Instance.SetRightCharacter(PlayerLoop.CreateSceneObject("Right" + i), ScriptableObject.CreateInstance<ZalbeVik.Moblie.Character>());
+        }
     }
 
     // Frames at the player's pace, in real time: downloads and the server answer while the game runs.
