@@ -7,11 +7,12 @@ namespace UnityEngine
     public enum KeyCode
     {
         Escape = 27,
-        F2 = 283
+        F2 = 283,
+        Mouse0 = 323
     }
 
-    // No keyboard or mouse here: a key is down only in the frame after the host pressed it (PlayerLoop.PressKey)
-    // and the pointer rests at the origin.
+    // No keyboard or mouse here: a key (Mouse0: the mouse button or a touch, let go) is down only in the frame after
+    // the host pressed it (PlayerLoop.PressKey) and the pointer rests at the origin.
     public static class Input
     {
         internal static readonly HashSet<KeyCode> Pressed_ = new HashSet<KeyCode>();
@@ -33,7 +34,7 @@ namespace UnityEngine
 
         public static bool GetMouseButtonUp(int button)
         {
-            return false;
+            return Pressed_.Contains(KeyCode.Mouse0 + button);
         }
     }
 

@@ -4,7 +4,7 @@
 //   type <path> <text>    types text into the input field at that path
 //   tap <tag> <name>      a touch on the scene model of that tag and name (a building "FuncBuilding 7", a level
 //                         mark "Level 2"), given to what takes the touches that no UI widget took
-//   key <name>            presses and lets go a key (Escape: the phone's back button)
+//   key <name>            presses and lets go a key (Escape: the phone's back button; Mouse0: a touch anywhere)
 //   drag <path> <dx> <dy> drags the UI object at that path by (dx, dy) and lets it go over nothing
 //   wait <seconds>        lets the game run that long
 //   screen                prints the text screen dump (what is on screen)

@@ -59,7 +59,7 @@ public class DungeonTests
     {
         Click(Info + "FightButton");
         Click("MainUI/FormationPanel/EventReceiver/Formation/Fight");
-        BootedGame.RunUntil(() => Shown("DungeonUI/BasePanel/Top_Anchor/ActionBar/Player/1/Icon"));
+        BootedGame.RunUntil(() => { PlayerLoop.PressKey(KeyCode.Mouse0); return Shown("DungeonUI/BasePanel/Top_Anchor/ActionBar/Player/1/Icon"); });   // touches through a scenario dialog
     }
 
     // Plays the fight: the player drags the first skill of each hero whose rage is full, until a result panel shows.
@@ -167,7 +167,7 @@ public class DungeonTests
             // the battle scene: both teams placed, on the HUD's action bar and with their head bars
             Assert.Equal(new[] { "head_101", "head_102" }, new[] { 1, 2 }.Select(i => Sprite("DungeonUI/BasePanel/Top_Anchor/ActionBar/Player/" + i + "/Icon")).ToArray());
             Assert.Equal(new[] { "head_201", "head_201", "head_202" }, new[] { 0, 1, 3 }.Select(i => Sprite("DungeonUI/BasePanel/Top_Anchor/ActionBar/Enemy/" + i + "/Icon")).ToArray());
-            Assert.Equal(new[] { "剑士", "弓手", "哥布林", "哥布林", "哥布林萨满" }, Labels("DungeonUI/HeadUI_(Clone)/Name").ToArray());
+            Assert.Equal(new[] { "法师", "剑士", "弓手", "哥布林", "哥布林", "哥布林萨满" }, Labels("DungeonUI/HeadUI_(Clone)/Name").ToArray());
             Assert.Equal(202, DungeonSceneDisplay.Instance.GetEnemyByIndex(3).Role.Id);
             Assert.Equal(BattleGrid.GetRightPosition(4).x, DungeonSceneDisplay.Instance.GetEnemyByIndex(3).OriginPosition.x);
 
@@ -180,7 +180,7 @@ public class DungeonTests
             Click("DungeonUI/CombatEvaluation/Buttons/Statistics");
             Assert.Equal("icon_win", Sprite("DungeonUI/CombatEvaluation/Statistics/Player/Win"));
             string knightDamage = FightRecorder.Instance.GetDamageByFightID(BattleSys.MyTeamPrefix + 1).ToString("##,###");
-            BootedGame.RunUntil(() => BootedGame.Label("DungeonUI/CombatEvaluation/Statistics/Player/0/DamageLabel") == knightDamage, 5f);
+            BootedGame.RunUntil(() => BootedGame.Label("DungeonUI/CombatEvaluation/Statistics/Player/1/DamageLabel") == knightDamage, 5f);
 
             BackToTown("DungeonUI/CombatEvaluation/Buttons/Exit");
             Assert.Equal("第一章·精英", BootedGame.Label(Main + "Titletext"));
