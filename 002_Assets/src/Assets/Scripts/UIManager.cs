@@ -174,7 +174,7 @@ public class UIManager : MonoBehaviour
 
         OpenedUIList.Add(go);
         go.SetActive(true);
-        panel.StartCoroutine(panel.Show(args));
+        StartCoroutine(panel.Show(args));
     }
 
     // 关闭界面；bReShow 时若关的是最上层，下面一层重新显示，没有界面了底框回来
