@@ -1,0 +1,101 @@
+using System;
+using proto;
+using UnityEngine;
+using Xunit;
+
+// A chapter's boss stronghold garrisoned (DungeonPanel's stronghold Monsterlist/15 -> MyselfHeroInvite -> UINotice ->
+// StrongHoldSys.SendGarrison, request 8 operate type 6 -> S2CResetTickTime, S2CSetBattleIndex, S2CStrongHold ->
+// GarrisonInformation). 第四章 (14: 15 maps, then its stronghold 3216) is the replies/garrison player's; here the
+// server hands the sample player the same chapter as done (map states, 42) and takes it back at the end.
+// Server answers: stubs/GameServer/replies/sample/stronghold.txt.
+[Collection("city")]
+public class GarrisonTests
+{
+    const string Main = "MainUI/DungeonPanel/EventReceiver/Main/";
+    const string Invite = Main + "MyselfHeroInvite/";
+    const int Stronghold = 3216;
+
+    static void Click(string path)
+    {
+        Assert.True(UICamera.Click(NGUIScreen.Find(path)), "nothing to click at " + path);
+        BootedGame.Run(0.3f);
+    }
+
+    static string Notice()
+    {
+        return NGUIText.StripSymbols(BootedGame.Label("Global/NoticeBar"));
+    }
+
+    static void ServerSends(int id, ProtoMessage msg)
+    {
+        byte[] data = new byte[msg.ByteSize()];
+        msg.Serialize(data, 0);
+        NetMsg.ProHead head = new NetMsg.ProHead();
+        head.Pid = id;
+        HttpGameNetwork.OnReceivePack(new ClientEvent(null, ClientEventID.ReceivePack, head, data, data.Length));
+        BootedGame.Run(0.1f);
+    }
+
+    // 第四章 done (14 of its 15 boss stars) or taken back (operation Remove)
+    static void FourthChapter(bool done)
+    {
+        S2CMapState msg = new S2CMapState();
+        for (int id = 3201; id <= Stronghold; id++)
+        {
+            msg.add_map_state(new MapState { map_id = id, finished = true, high_score = id == Stronghold ? 0 : id == 3212 ? 2 : 3 });
+            msg.add_operation(done ? (S2CMapState.Operation)0 : S2CMapState.Operation.Remove);
+        }
+        ServerSends(42, msg);
+    }
+
+    [Fact]
+    public void HeroesChosenForTheBossStrongholdGarrisonIt()
+    {
+        FourthChapter(true);
+        try
+        {
+            Global.CreateNovice();
+            UIManager.ShowPanel<DungeonPanel>(Global.GetSection(0));
+            BootedGame.RunUntil(() => BootedGame.Label(Main + "Titletext") == "第四章");
+            Click(Main + "Monsterlist/15");
+            Assert.Equal("VIP3开放", BootedGame.Label(Invite + "GarrisonTime/2/OpenLevel"));
+
+            // no hero chosen; eight hours before VIP 3
+            Click(Invite + "Button");
+            Assert.Equal(Global.GetSysNotice(500242), Notice());
+            Click(Invite + "GarrisonTime/2");
+            Assert.Equal("VIP3开放8小时镇守", Notice());
+
+            // 剑士 and 弓手 for an hour: (1000 gold + 14 stars x 30) x (1 + 1% a level + 5% a star)
+            Click(Invite + "MyHeroList/List/Grid/101");
+            Click(Invite + "MyHeroList/List/Grid/102");
+            ClientRole a = PlayerSys.GetRoleByRefid(101), b = PlayerSys.GetRoleByRefid(102);
+            Assert.Equal("弓手", BootedGame.Label(Invite + "MyHero/1/Front/Name"));
+            Assert.Equal((a.Power + b.Power).ToString(), BootedGame.Label(Invite + "FightAbilityLabel"));
+            Assert.Equal((1420 * (10000 + 100 * (a.Level + b.Level) + 500 * (a.Star + b.Star)) / 10000).ToString(), BootedGame.Label(Invite + "Multiple"));
+            Click(Invite + "Button");
+            Assert.Equal(Global.GetSysNotice(500248), NGUIText.StripSymbols(BootedGame.Label("Global/Anchor/UINotice/Label")));
+            Click("Global/Anchor/UINotice/Ok");
+
+            // the server's garrison: the heroes on guard, an hour to the harvest, the gold gathered so far
+            BootedGame.RunUntil(() => NGUIScreen.Find(Main + "GarrisonShow/Roles/1/Name") != null);
+            Assert.Null(NGUIScreen.Find(Invite + "Button"));
+            Assert.Equal("剑士", BootedGame.Label(Main + "GarrisonShow/Roles/0/Name"));
+            Assert.Null(NGUIScreen.Find(Main + "GarrisonShow/Roles/2/Name"));
+            Assert.Matches(@"^(00:[0-5]\d:\d\d|01:00:00)$", BootedGame.Label(Main + "GarrisonShow/Time"));
+            Assert.InRange(int.Parse(BootedGame.Label(Main + "GarrisonShow/Num")), 0, StrongHoldSys.GetAllAwardNum(GlobalConfig.GetSectionReference(14), 1) - 1);
+            Assert.False(StrongHoldSys.CanReceive(14));
+        }
+        finally
+        {
+            if (NGUIScreen.Find(Main + "Close") != null)
+            {
+                Click(Main + "Close");
+            }
+            StrongHoldSys.BossStrongHoldList_.RemoveAll(s => s.id == Stronghold);
+            StrongHoldSys.HarvestTick.Remove(Stronghold);
+            FourthChapter(false);
+            BootedGame.Run(0.3f);
+        }
+    }
+}
