@@ -5,7 +5,8 @@ using Xunit;
 
 // A chapter's boss stronghold garrisoned (DungeonPanel's stronghold Monsterlist/15 -> MyselfHeroInvite -> UINotice ->
 // StrongHoldSys.SendGarrison, request 8 operate type 6 -> S2CResetTickTime, S2CSetBattleIndex, S2CStrongHold ->
-// GarrisonInformation). 第四章 (14: 15 maps, then its stronghold 3216) is the replies/garrison player's; here the
+// GarrisonInformation), then harvested at once (FastButton -> UINotice -> StrongHoldSys.SendHarvest, request 45
+// FastHarvest_SH -> gold, S2CPrizeList 9, S2CConsumption). 第四章 (14: 15 maps, then its stronghold 3216) is the replies/garrison player's; here the
 // server hands the sample player the same chapter as done (map states, 42) and takes it back at the end.
 // Server answers: stubs/GameServer/replies/sample/stronghold.txt.
 [Collection("city")]
@@ -51,6 +52,8 @@ public class GarrisonTests
     [Fact]
     public void HeroesChosenForTheBossStrongholdGarrisonIt()
     {
+        int gold = PackageSys.GetGold(), coins = PackageSys.GetCoins(), fast = PlayerSys.GetFastHarvest();
+        int waits = PlayerInfo.Instance.WaitOpenMaps.Count;
         FourthChapter(true);
         try
         {
@@ -85,6 +88,15 @@ public class GarrisonTests
             Assert.Matches(@"^(00:[0-5]\d:\d\d|01:00:00)$", BootedGame.Label(Main + "GarrisonShow/Time"));
             Assert.InRange(int.Parse(BootedGame.Label(Main + "GarrisonShow/Num")), 0, StrongHoldSys.GetAllAwardNum(GlobalConfig.GetSectionReference(14), 1) - 1);
             Assert.False(StrongHoldSys.CanReceive(14));
+
+            // the hour's gold at once, for diamonds: the garrison's box closes, the day's fast harvests count one more
+            PlayerInfo.Instance.FastHarvest = 0;
+            Click(Main + "GarrisonShow/FastButton");
+            Assert.Equal("花费20钻石立即收获镇守所得？", NGUIText.StripSymbols(BootedGame.Label("Global/Anchor/UINotice/Label")));
+            Click("Global/Anchor/UINotice/Ok");
+            BootedGame.RunUntil(() => NGUIScreen.Find(Main + "GarrisonShow/FastButton") == null);
+            Assert.Equal(1, PlayerSys.GetFastHarvest());
+            Assert.Equal("53420", BootedGame.Label("MainUI/InfoPanel/Top_Anchor/Tweener/GoldInfo/Gold"));
         }
         finally
         {
@@ -95,6 +107,10 @@ public class GarrisonTests
             StrongHoldSys.BossStrongHoldList_.RemoveAll(s => s.id == Stronghold);
             StrongHoldSys.HarvestTick.Remove(Stronghold);
             FourthChapter(false);
+            PackageSys.SetMoney(gold, coins);
+            PlayerInfo.Instance.FastHarvest = fast;
+            // DungeonPanel's prize handler waits for the map after the last one clicked (Global.CheckWaitOpenMap)
+            PlayerInfo.Instance.WaitOpenMaps.RemoveRange(waits, PlayerInfo.Instance.WaitOpenMaps.Count - waits);
             BootedGame.Run(0.3f);
         }
     }

@@ -3792,7 +3792,7 @@ public class Global : MonoBehaviour
 		}
 		//提交新手护符 如桥新手护符123 和魔塔新手护符123为0会报错 起时走主线的地图需要开启的数据等级是和新手护符放在同一个map表中
 		proto.MapReference targetMap = GlobalConfig.GetMapReference(mapRef.open_map_id);
-		if (targetMap.level > PlayerSys.GetLevel())
+		if (targetMap != null && targetMap.level > PlayerSys.GetLevel())
 		{
 			proto.WaitOpenMap waitMap = new proto.WaitOpenMap();
 			waitMap.level = targetMap.level;
