@@ -157,6 +157,17 @@ public static class Program
                 {
                     return;
                 }
+                if (reply.Drop || reply.Close)
+                {
+                    PushRound_++;
+                    Log(reply.Drop ? "waiting pushes dropped" : "pvp connection closed by the server");
+                    if (reply.Close && PvpStream_ != null)
+                    {
+                        PvpStream_.Close();
+                        PvpStream_ = null;
+                    }
+                    return;
+                }
                 NetworkStream stream = PvpStream_;
                 if (stream == null)
                 {
@@ -196,11 +207,6 @@ public static class Program
         ProtoMessage request = null;
         lock (Lock_)
         {
-            if (Script_.Drops.Contains(id))
-            {
-                PushRound_++;
-                Log("waiting pushes dropped");
-            }
             if (Script_.RequestTypes.TryGetValue(id, out type))
             {
                 request = (ProtoMessage)Activator.CreateInstance(type);
@@ -218,7 +224,13 @@ public static class Program
                 replies = new List<Reply>();
             }
             replies = replies.FindAll(r => r.Answers(request));
-            foreach (Reply reply in replies)
+            if (replies.Exists(r => r.Drop && r.After <= 0))
+            {
+                PushRound_++;
+                Log("waiting pushes dropped");
+            }
+            replies = replies.FindAll(r => !(r.Drop && r.After <= 0));
+            foreach (Reply reply in replies.FindAll(r => r.Message != null))
             {
                 Log("reply " + reply.Id + " " + reply.Message.GetType().Name);
             }

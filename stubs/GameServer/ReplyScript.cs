@@ -6,7 +6,8 @@
 //   reply <id> <message> { field: value  sub { ... }  list: 1  list: 2 }
 //   push <id> <message> { ... } [after <seconds>]   sent on the PvP connection, whichever connection the request
 //                                                came on (the server's own news: a match found, the fight's turns)
-//   drop                                         this request drops the pushes still waiting (a cancelled match)
+//   drop [after <seconds>]                       this request drops the pushes still waiting (a cancelled match)
+//   close [after <seconds>]                      the PvP server closes the client's connection (its waiting pushes go)
 // A repeated field is written once per element; enums by name; strings in double quotes; '#' starts a comment.
 using System;
 using System.Collections;
@@ -25,6 +26,8 @@ public class Reply
     public List<FieldInfo> WhenFields;
     public bool Push;                          // sent on the PvP connection
     public float After;                        // seconds after the request
+    public bool Drop;                          // 'drop': no message, the waiting pushes go
+    public bool Close;                         // 'close': no message, the PvP connection is closed
 
     public bool Answers(ProtoMessage request)
     {
@@ -47,7 +50,6 @@ public class ReplyScript
 {
     public readonly Dictionary<int, Type> RequestTypes = new Dictionary<int, Type>();
     public readonly Dictionary<int, List<Reply>> Replies = new Dictionary<int, List<Reply>>();
-    public readonly HashSet<int> Drops = new HashSet<int>();
 
     readonly List<string> Tokens_ = new List<string>();
     int Pos_;
@@ -75,7 +77,7 @@ public class ReplyScript
                 {
                     script.Replies[request] = new List<Reply>();
                 }
-                if (script.Peek() != null && script.Peek() != "on" && script.Peek() != "reply" && script.Peek() != "push" && script.Peek() != "drop")
+                if (script.Peek() != null && script.Peek() != "on" && script.Peek() != "reply" && script.Peek() != "push" && script.Peek() != "drop" && script.Peek() != "close")
                 {
                     script.RequestTypes[request] = MessageType(script.Next());
                 }
@@ -89,18 +91,19 @@ public class ReplyScript
                     script.ReadFields(when, whenFields);
                 }
             }
-            else if (word == "drop" && request >= 0)
-            {
-                script.Drops.Add(request);
-            }
-            else if ((word == "reply" || word == "push") && request >= 0)
+            else if ((word == "reply" || word == "push" || word == "drop" || word == "close") && request >= 0)
             {
                 Reply reply = new Reply();
-                reply.Push = word == "push";
-                reply.Id = int.Parse(script.Next());
-                reply.Message = (ProtoMessage)Activator.CreateInstance(MessageType(script.Next()));
-                script.Expect("{");
-                script.ReadFields(reply.Message);
+                reply.Push = word != "reply";
+                reply.Drop = word == "drop";
+                reply.Close = word == "close";
+                if (word == "reply" || word == "push")
+                {
+                    reply.Id = int.Parse(script.Next());
+                    reply.Message = (ProtoMessage)Activator.CreateInstance(MessageType(script.Next()));
+                    script.Expect("{");
+                    script.ReadFields(reply.Message);
+                }
                 if (script.Peek() == "after")
                 {
                     script.Next();

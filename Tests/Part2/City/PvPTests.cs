@@ -8,7 +8,8 @@ using Xunit;
 // NetworkProcessor/TcpSocket to the PvP port (login 2000), the match asked on the main server, CombatLoadingPanel's
 // countdown and VS screen, the fight fed by the server's results and commands, pvp chat (UIDialogInDungeon) and the
 // evaluation (OnlinePVPEvaluation). The colosseum opens at level 18: the tests open it to the level-12 sample player
-// for their time. The server's replies are stubs/GameServer/replies/sample/pvp.txt.
+// for their time. The server's replies are stubs/GameServer/replies/sample/pvp.txt; its error paths are set off by a
+// PvP login with another player number (sn) or a chat line, which only these tests send.
 [Collection("city")]
 public class PvPTests
 {
@@ -192,6 +193,94 @@ public class PvPTests
                 RuntimeSetting.PVPServerPort = port;
             }
         });
+    }
+
+    // The colosseum as player number sn (what the PvP login sends).
+    static void AsPlayer(int sn, Action test)
+    {
+        int own = PlayerInfo.Instance.Sn;
+        PlayerInfo.Instance.Sn = sn;
+        try
+        {
+            InColosseum(test);
+        }
+        finally
+        {
+            PlayerInfo.Instance.Sn = own;
+        }
+    }
+
+    [Fact]
+    public void ThePvPServerClosingTheConnectionDuringTheMatchShowsTheNoticeAndOpensTheDoors()
+    {
+        AsPlayer(10091, () =>
+        {
+            Click(Panel + "Main/PlayButton");
+            BootedGame.RunUntil(() => Shown(Loading + "Close"));
+            BootedGame.RunUntil(() => BootedGame.Label("Global/Anchor/UINotice/Label") == "与对战服务器的连接已断开");
+            Assert.False(PvPNetworkService.Instance.Connected);
+            Assert.False(Shown(Loading + "Close"));                 // back at the colosseum
+            Click("Global/Anchor/UINotice/Ok");
+            BootedGame.Run(3f);
+            Assert.False(Shown("DungeonUI/FpsLabel"));
+        });
+    }
+
+    [Fact]
+    public void AFailedMatchOpensTheDoorsAndNoFightFollows()
+    {
+        AsPlayer(10092, () =>
+        {
+            Click(Panel + "Main/PlayButton");
+            BootedGame.RunUntil(() => Shown(Loading + "Close"));
+            BootedGame.RunUntil(() => !Shown(Loading + "Close"), 5f);     // S2CMatchResult { success: false }: an empty body
+            Assert.False(PVPManager.Instance.IsMatching);
+            BootedGame.Run(3f);
+            Assert.False(Shown("DungeonUI/FpsLabel"));
+            Assert.True(PvPNetworkService.Instance.Connected);
+        });
+    }
+
+    [Fact]
+    public void AnOpponentGivingUpIsAWinWithItsNotice()
+    {
+        InColosseum(() =>
+        {
+            int wins = ColosseumSys.WinTimes;
+            Click(Panel + "Main/PlayButton");
+            BootedGame.RunUntil(() => Shown("DungeonUI/BasePanel/Bottom_Anchor/Action/Skills/1"));
+            Click("DungeonUI/BasePanel/Bottom_Anchor/DialogButton");
+            Click("DungeonUI/BasePanel/Center_Anchor/Dialog/4");             // 哈哈哈！: the opponent gives up
+            BootedGame.RunUntil(() => NGUIText.StripSymbols(BootedGame.Label("Global/NoticeBar")) == "对手已认输");
+            BootedGame.RunUntil(() => Shown("DungeonUI/CombatEvaluation/Buttons/Exit"));
+            Assert.Equal(proto.S2CFightResult.Result.Win, BattleSys.LastFightResult);
+            Assert.False(PvPNetworkService.Instance.Connected);
+            BootedGame.RunUntil(() => ColosseumSys.WinTimes == wins + 1, 5f);
+        });
+    }
+
+    [Fact]
+    public void TheColosseumIsClosedFromMidnightToTwoByTheServerClock()
+    {
+        NewFeaturesInfo open = Global.NewFeaturesInfoList[NoviceGuideDef.GuideType.RandomFightting];
+        int needLevel = open.NeedLevel;
+        DateTime time = Global.GetServerTime();
+        DateTime night = time.Date.AddHours(1);
+        open.NeedLevel = PlayerSys.GetLevel();
+        Global.SetServerTime(night);
+        try
+        {
+            ArenaTests.OpenChooser();
+            Click("MainUI/ChoiceBetweenArenaAndColosseumPanel/EventReceiver/Colosseum/OkButton");
+            Assert.Equal("角斗场每日0点至2点休战", NGUIText.StripSymbols(BootedGame.Label("Global/NoticeBar")));
+            Assert.False(Shown(Panel + "CloseButton"));
+            Click("MainUI/ChoiceBetweenArenaAndColosseumPanel/EventReceiver/CloseButton");
+        }
+        finally
+        {
+            Global.SetServerTime(time + (Global.GetServerTime() - night));
+            open.NeedLevel = needLevel;
+        }
     }
 
     // NetworkProcessor's framing: [int32 size with the 8-byte header][int32 id][body], packets split or joined by

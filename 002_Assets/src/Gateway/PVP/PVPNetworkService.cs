@@ -95,7 +95,7 @@ public class PvPNetworkService : MonoBehaviour
             {
                 Debug.Log("PVP 连接状态：" + NetworkProcessor.Instance.CurSocketStatus.ToString());
                 UINotice.Instance.ShowPVPNotice(Global.GetSysNotice(400038) , _ButtonType.onlyOK , _OperateType.pvpconectnotice);
-                if (PVPManager.Instance.IsMatching)
+                if (!PVPManager.Instance.IsBattle)
                 {
                     CombatLoadingPanel.Instance.PlayOpen();
                 }

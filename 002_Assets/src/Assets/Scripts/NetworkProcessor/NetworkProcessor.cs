@@ -186,7 +186,7 @@ public sealed class NetworkProcessor : ISocektEvent
             }
 
             // 小于8字节的数据包
-            if (msgLength - offSet <= 8)
+            if (msgLength - offSet < 8)
             {
                 int size = msgLength - offSet;
                 byte[] temp = new byte[size];
