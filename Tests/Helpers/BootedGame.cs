@@ -74,6 +74,44 @@ public class BootedGame : IDisposable
         }
     }
 
+    // A person's click on the widget at that path, then the frames that follow it.
+    public static void Click(string path)
+    {
+        Xunit.Assert.True(UICamera.Click(NGUIScreen.Find(path)), "nothing to click at " + path);
+        Run(0.3f);
+    }
+
+    public static bool Shown(string path)
+    {
+        return NGUIScreen.Find(path) != null;
+    }
+
+    // Plays the fight as a person does: the first skill of the HUD's bar dragged whenever it shows (a hero's rage is
+    // full), until the result panel's button shows.
+    public static void FightToTheEnd(string resultButton)
+    {
+        RunUntil(() =>
+        {
+            GameObject skill = NGUIScreen.Find("DungeonUI/BasePanel/Bottom_Anchor/Action/Skills/1");
+            if (skill != null)
+            {
+                UICamera.Drag(skill, new Vector2(0, 200), null);
+            }
+            return Shown(resultButton);
+        }, 120f);
+    }
+
+    // A message of the server, handed to the game's network dispatcher as NetBase hands what it receives.
+    public static void ServerSends(int id, ProtoMessage msg)
+    {
+        byte[] data = new byte[msg.ByteSize()];
+        msg.Serialize(data, 0);
+        NetMsg.ProHead head = new NetMsg.ProHead();
+        head.Pid = id;
+        HttpGameNetwork.OnReceivePack(new ClientEvent(null, ClientEventID.ReceivePack, head, data, data.Length));
+        Run(0.1f);
+    }
+
     public void Dispose()
     {
         try

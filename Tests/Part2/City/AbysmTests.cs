@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static BootedGame;
 
 // The abysm from the city (tap FuncBuilding 3): AbysmPanel's layers (UIRoleInAbysmSelect), a layer's holds and their
 // difficulties (UIRoleInAbysmMain), locking a layer by its first fight (AbysmSys, requests 226/227, whose handlers
@@ -11,12 +12,6 @@ using Xunit;
 public class AbysmTests
 {
     const string Panel = "MainUI/AbysmPanel/EventReceiver/";
-
-    static void Click(string path)
-    {
-        Assert.True(UICamera.Click(NGUIScreen.Find(path)), "nothing to click at " + path);
-        BootedGame.Run(0.3f);
-    }
 
     static void TapAbysm()
     {

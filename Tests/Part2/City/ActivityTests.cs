@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using proto;
 using UnityEngine;
 using Xunit;
+using static BootedGame;
 
 // The activity hub (ActivityPanel) from the city HUD, with its pages: daily sign-in (LoginRewardPanel,
 // LoginRewardInfoPanel), buy gold (BuyGoldPanel), treasury (TreasuryPanel), rebate shop (RebateShopPanel, the server's
@@ -22,12 +23,6 @@ public class ActivityTests
     static string Label(string path)
     {
         return BootedGame.Label(path);
-    }
-
-    static void Click(string path)
-    {
-        Assert.True(UICamera.Click(NGUIScreen.Find(path)), "nothing to click at " + path);
-        BootedGame.Run(0.3f);
     }
 
     static void Open(string hudButton)

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static BootedGame;
 
 // The altar (AltarPanel, UIAltar) reached by the altar building of the city: the hero calls through
 // Global.Consumption (main types 22-25, stubs/GameServer/replies/sample/altar.txt), their result in DrawHeroNotice,
@@ -10,12 +11,6 @@ public class AltarTests
 {
     const string Altar = "MainUI/AltarPanel/EventReceiver/";
     const string Draw = "MainUI/TopPanel/DrawHeroNotice/";
-
-    static void Click(string path)
-    {
-        Assert.True(UICamera.Click(NGUIScreen.Find(path)), "nothing to click at " + path);
-        BootedGame.Run(0.3f);
-    }
 
     static string Text(string path)
     {

@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static BootedGame;
 
 // The arena from the city, as a person plays it: the colosseum building's chooser (ChoiceBetweenArenaAndColosseumPanel),
 // the arena panel with the player's rank, records and defence team (ArenaSys, handlers 81, 79, 71 joined in
@@ -11,17 +12,6 @@ public class ArenaTests
 {
     const string Main = "MainUI/ArenaPanel/EventReceiver/Main/";
     const string Chooser = "MainUI/ChoiceBetweenArenaAndColosseumPanel/EventReceiver/";
-
-    static void Click(string path)
-    {
-        Assert.True(UICamera.Click(NGUIScreen.Find(path)), "nothing to click at " + path);
-        BootedGame.Run(0.3f);
-    }
-
-    static bool Shown(string path)
-    {
-        return NGUIScreen.Find(path) != null;
-    }
 
     // A touch on the colosseum building opens the chooser (once the city takes touches: its opening is over).
     public static void OpenChooser()

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static BootedGame;
 
 // The strongest-king tournament's progress (CompetitionProgress inside StrongestKingPanel, the city's strongest-king
 // building, level 25): on Sundays the panel asks for this week's groups (C2SSKingRank op 4) and the bracket shows the
@@ -8,12 +9,6 @@ using Xunit;
 public class CompetitionProgressTests
 {
     const string Progress = "MainUI/StrongestKingPanel/EventReceiver/CompetitionProgress/";
-
-    static void Click(string path)
-    {
-        Assert.True(UICamera.Click(NGUIScreen.Find(path)), "nothing to click at " + path);
-        BootedGame.Run(0.3f);
-    }
 
     static bool Line(string path)
     {

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using ZalbeVik.Moblie;
+using static BootedGame;
 
 // The dungeon from the city, as a person plays it: the chapter map (DungeonPanel, DragDungeonInfo cells,
 // Monsterinformation), entering a map (S2CMapInfo -> BattleSys -> loading -> DungeonSceneDisplay and its HUD), the
@@ -16,22 +17,11 @@ public class DungeonTests
     const string Main = "MainUI/DungeonPanel/EventReceiver/Main/";
     const string Info = Main + "Information/Monsterinformation/";
 
-    static void Click(string path)
-    {
-        Assert.True(UICamera.Click(NGUIScreen.Find(path)), "nothing to click at " + path);
-        BootedGame.Run(0.3f);
-    }
-
     static string Sprite(string path)
     {
         GameObject go = NGUIScreen.Find(path);
         UISprite sprite = go != null ? go.GetComponent<UISprite>() : null;
         return sprite != null ? sprite.spriteName : null;
-    }
-
-    static bool Shown(string path)
-    {
-        return NGUIScreen.Find(path) != null;
     }
 
     static List<string> Labels(string path)
@@ -60,20 +50,6 @@ public class DungeonTests
         Click(Info + "FightButton");
         Click("MainUI/FormationPanel/EventReceiver/Formation/Fight");
         BootedGame.RunUntil(() => { PlayerLoop.PressKey(KeyCode.Mouse0); return Shown("DungeonUI/BasePanel/Top_Anchor/ActionBar/Player/1/Icon"); });   // touches through a scenario dialog
-    }
-
-    // Plays the fight: the player drags the first skill of each hero whose rage is full, until a result panel shows.
-    static void FightToTheEnd(string resultButton)
-    {
-        BootedGame.RunUntil(() =>
-        {
-            GameObject skill = NGUIScreen.Find("DungeonUI/BasePanel/Bottom_Anchor/Action/Skills/1");
-            if (skill != null)
-            {
-                UICamera.Drag(skill, new Vector2(0, 200), null);
-            }
-            return Shown(resultButton);
-        }, 120f);
     }
 
     static void BackToTown(string exitButton)

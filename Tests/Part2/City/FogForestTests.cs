@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static BootedGame;
 
 // The fog forest from the city (tap FuncBuilding 4): FogForestPanel's chapters (UISection), a chapter's
 // difficulties (UIFogForest), its team (FogForestSys) in FormationPanel, the fight through BattleSys, the sweep
@@ -12,12 +13,6 @@ public class FogForestTests
 {
     const string Main = "MainUI/FogForestPanel/EventReceiver/Main/";
     const string Section = "MainUI/FogForestPanel/EventReceiver/Section/";
-
-    static void Click(string path)
-    {
-        Assert.True(UICamera.Click(NGUIScreen.Find(path)), "nothing to click at " + path);
-        BootedGame.Run(0.3f);
-    }
 
     static string Sprite(string path)
     {
@@ -125,15 +120,7 @@ public class FogForestTests
             Assert.Equal(BattleType.FogForest, BattleSys.CurBattleType);
             Assert.Equal((uint)1, FogForestSys.FogForestTimes[40]);
 
-            BootedGame.RunUntil(() =>
-            {
-                GameObject skill = NGUIScreen.Find("DungeonUI/BasePanel/Bottom_Anchor/Action/Skills/1");
-                if (skill != null)
-                {
-                    UICamera.Drag(skill, new Vector2(0, 200), null);
-                }
-                return NGUIScreen.Find("DungeonUI/CombatEvaluation/Buttons/Exit") != null;
-            }, 120f);
+            BootedGame.FightToTheEnd("DungeonUI/CombatEvaluation/Buttons/Exit");
             Click("DungeonUI/CombatEvaluation/Buttons/Exit");
 
             // back in the city on the chapter: one entry left

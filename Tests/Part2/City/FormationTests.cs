@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Xunit;
+using static BootedGame;
 
 // The line-up (FormationPanel) as the dungeon opens it: Monsterinformation's FightButton, Monsterinformation as the
 // IFormationPanel adapter (operate types 1 and 21 of request 8, stubs/GameServer/replies/sample/formation.txt). The
@@ -11,12 +12,6 @@ public class FormationTests
 {
     const string Main = "MainUI/DungeonPanel/EventReceiver/Main/";
     const string Formation = "MainUI/FormationPanel/EventReceiver/Formation/";
-
-    static void Click(string path)
-    {
-        Assert.True(UICamera.Click(NGUIScreen.Find(path)), "nothing to click at " + path);
-        BootedGame.Run(0.3f);
-    }
 
     static string[] LineUp()
     {

@@ -2,6 +2,7 @@ using System;
 using proto;
 using UnityEngine;
 using Xunit;
+using static BootedGame;
 
 // A chapter's boss stronghold garrisoned (DungeonPanel's stronghold Monsterlist/15 -> MyselfHeroInvite -> UINotice ->
 // StrongHoldSys.SendGarrison, request 8 operate type 6 -> S2CResetTickTime, S2CSetBattleIndex, S2CStrongHold ->
@@ -16,25 +17,9 @@ public class GarrisonTests
     const string Invite = Main + "MyselfHeroInvite/";
     const int Stronghold = 3216;
 
-    static void Click(string path)
-    {
-        Assert.True(UICamera.Click(NGUIScreen.Find(path)), "nothing to click at " + path);
-        BootedGame.Run(0.3f);
-    }
-
     static string Notice()
     {
         return NGUIText.StripSymbols(BootedGame.Label("Global/NoticeBar"));
-    }
-
-    static void ServerSends(int id, ProtoMessage msg)
-    {
-        byte[] data = new byte[msg.ByteSize()];
-        msg.Serialize(data, 0);
-        NetMsg.ProHead head = new NetMsg.ProHead();
-        head.Pid = id;
-        HttpGameNetwork.OnReceivePack(new ClientEvent(null, ClientEventID.ReceivePack, head, data, data.Length));
-        BootedGame.Run(0.1f);
     }
 
     // 第四章 done (14 of its 15 boss stars) or taken back (operation Remove)

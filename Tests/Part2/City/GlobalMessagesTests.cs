@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static BootedGame;
 
 // Global messages (Global, UINotice, TipsNotice, PublicNotice, HttpGameNetwork): the notice bar, the marquee that
 // system chat feeds, the quit dialog of the Escape key, the message box of the energy button, the item tips of a
@@ -14,11 +15,6 @@ public class GlobalMessagesTests
     static string Text(string path)
     {
         return NGUIText.StripSymbols(BootedGame.Label(path));
-    }
-
-    static bool Shown(string path)
-    {
-        return NGUIScreen.Find(path) != null;
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using proto;
 using UnityEngine;
 using Xunit;
+using static BootedGame;
 
 // The option panel (OptionPanel) from the HUD's player button: the head icon picked and confirmed by the server
 // (207/208), music and sound kept as server custom settings (59), rename for VIP 1 and up with its checks and its
@@ -34,17 +35,6 @@ public class OptionPanelTests
     static string Notice()
     {
         return NGUIText.StripSymbols(BootedGame.Label("Global/NoticeBar"));
-    }
-
-    // A message of the server, handed to the game's network dispatcher as NetBase hands what it receives.
-    static void ServerSends(int id, ProtoMessage msg)
-    {
-        byte[] data = new byte[msg.ByteSize()];
-        msg.Serialize(data, 0);
-        NetMsg.ProHead head = new NetMsg.ProHead();
-        head.Pid = id;
-        HttpGameNetwork.OnReceivePack(new ClientEvent(null, ClientEventID.ReceivePack, head, data, data.Length));
-        BootedGame.Run(0.1f);
     }
 
     static void ServerSetsDeposit(int deposit)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static BootedGame;
 
 // The colosseum and online PvP from the city: ColosseumPanel and ColosseumSys (team from the snapshot and the roles of
 // handler 204, joined in HttpGameNetwork.Start), Play -> PVPManager.EnterPvP -> PvPNetworkService over
@@ -15,17 +16,6 @@ public class PvPTests
 {
     const string Panel = "MainUI/ColosseumPanel/EventReceiver/";
     const string Loading = "Global/CombatLoadingPanel/";
-
-    static void Click(string path)
-    {
-        Assert.True(UICamera.Click(NGUIScreen.Find(path)), "nothing to click at " + path);
-        BootedGame.Run(0.3f);
-    }
-
-    static bool Shown(string path)
-    {
-        return NGUIScreen.Find(path) != null;
-    }
 
     // Runs the test with the colosseum open to the player (its level 18 lowered to the player's own) and its team
     // of five; puts everything back after.

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static BootedGame;
 
 // The scenario dialog of a story map (UIDungeonPanel.StartScenario, reference scenario_res/scenario_action_res):
 // 精英·萨满祭坛 (3102) has one before its fight, a narrator's line then the strongest hero's, each kept until a
@@ -8,12 +9,6 @@ using Xunit;
 public class ScenarioTests
 {
     const string Main = "MainUI/DungeonPanel/EventReceiver/Main/";
-
-    static void Click(string path)
-    {
-        Assert.True(UICamera.Click(NGUIScreen.Find(path)), "nothing to click at " + path);
-        BootedGame.Run(0.3f);
-    }
 
     [Fact]
     public void AStoryMapsDialogWaitsForATouchLineByLineBeforeTheFight()
@@ -44,15 +39,7 @@ public class ScenarioTests
             Assert.Null(NGUIScreen.Find("DungeonUI/BasePanel/Bottom_Anchor/PlayerDialog/Content"));
 
             // the fight goes on to its end, then back to town
-            BootedGame.RunUntil(() =>
-            {
-                GameObject skill = NGUIScreen.Find("DungeonUI/BasePanel/Bottom_Anchor/Action/Skills/1");
-                if (skill != null)
-                {
-                    UICamera.Drag(skill, new Vector2(0, 200), null);
-                }
-                return NGUIScreen.Find("DungeonUI/CombatEvaluation/Buttons/Exit") != null;
-            }, 120f);
+            BootedGame.FightToTheEnd("DungeonUI/CombatEvaluation/Buttons/Exit");
         }
         finally
         {

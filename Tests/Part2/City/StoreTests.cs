@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static BootedGame;
 
 // Stores: the normal store of the city's store building (StorePanel: it tells the server it was opened and the
 // server's list comes back, stubs/GameServer/replies/sample/store.txt), rows sorted by StoreItemCompare, buying through
@@ -11,12 +12,6 @@ public class StoreTests
     const string Store = "MainUI/StorePanel/EventReceiver/";
     const string Grid = Store + "List/Grid/";
     const string Notice = "MainUI/TopPanel/StoreNotice/";
-
-    static void Click(string path)
-    {
-        Assert.True(UICamera.Click(NGUIScreen.Find(path)), "nothing to click at " + path);
-        BootedGame.Run(0.3f);
-    }
 
     static string Sprite(string path)
     {
