@@ -8,6 +8,10 @@
 //                                                came on (the server's own news: a match found, the fight's turns)
 //   drop [after <seconds>]                       this request drops the pushes still waiting (a cancelled match)
 //   close [after <seconds>]                      the PvP server closes the client's connection (its waiting pushes go)
+//   change <id> <message> { ... }                changes the reply <id> that an earlier file listed for this request:
+//                                                a field is set, a sub-message changed in place, a repeated field
+//                                                added to, and 'list <n> { ... }' changes its element n (a folder of
+//                                                the sample's links plus a login_*.txt: the sample player, another level)
 // A repeated field is written once per element; enums by name; strings in double quotes; '#' starts a comment.
 using System;
 using System.Collections;
@@ -77,7 +81,7 @@ public class ReplyScript
                 {
                     script.Replies[request] = new List<Reply>();
                 }
-                if (script.Peek() != null && script.Peek() != "on" && script.Peek() != "reply" && script.Peek() != "push" && script.Peek() != "drop" && script.Peek() != "close")
+                if (script.Peek() != null && script.Peek() != "on" && script.Peek() != "reply" && script.Peek() != "push" && script.Peek() != "drop" && script.Peek() != "close" && script.Peek() != "change")
                 {
                     script.RequestTypes[request] = MessageType(script.Next());
                 }
@@ -112,6 +116,13 @@ public class ReplyScript
                 reply.When = when;
                 reply.WhenFields = whenFields;
                 script.Replies[request].Add(reply);
+            }
+            else if (word == "change" && request >= 0)
+            {
+                int id = int.Parse(script.Next());
+                script.Next();
+                script.Expect("{");
+                script.ReadFields(script.Replies[request].FindLast(r => r.Id == id && r.Message != null).Message, null, true);
             }
             else
             {
@@ -209,7 +220,7 @@ public class ReplyScript
         }
     }
 
-    void ReadFields(object msg, List<FieldInfo> written = null)
+    void ReadFields(object msg, List<FieldInfo> written = null, bool change = false)
     {
         for (string name = Next(); name != "}"; name = Next())
         {
@@ -225,7 +236,20 @@ public class ReplyScript
                 list = (IList)field.GetValue(msg);
                 type = type.GetGenericArguments()[0];
             }
+            if (change && list != null && Peek() != "{" && Peek() != ":")
+            {
+                object element = list[int.Parse(Next())];
+                Expect("{");
+                ReadFields(element, null, true);
+                continue;
+            }
             object value;
+            if (change && list == null && Peek() == "{" && field.GetValue(msg) != null)
+            {
+                Next();
+                ReadFields(field.GetValue(msg), null, true);
+                continue;
+            }
             if (Peek() == "{")
             {
                 Next();
