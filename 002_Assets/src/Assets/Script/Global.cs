@@ -907,6 +907,7 @@ public class Global : MonoBehaviour
         if (sceneName == "login")
         {
             gSectionID = -1;
+            Instance.CancelHeartBeat();
         }
         gSceneName = sceneName;
         gMapReference = null;
