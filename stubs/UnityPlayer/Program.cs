@@ -4,6 +4,7 @@
 //   type <path> <text>    types text into the input field at that path
 //   tap <tag> <name>      a touch on the scene model of that tag and name (a building "FuncBuilding 7", a level
 //                         mark "Level 2"), given to what takes the touches that no UI widget took
+//   press <path>          puts a finger on the UI object at that path and keeps it there (release <path> lifts it)
 //   key <name>            presses and lets go a key (Escape: the phone's back button; Mouse0: a touch anywhere)
 //   drag <path> <dx> <dy> drags the UI object at that path by (dx, dy) and lets it go over nothing
 //   wait <seconds>        lets the game run that long
@@ -75,6 +76,13 @@ public static class Program
                     if (parts.Length < 3 || PlayerLoop.PointAt(parts[1], parts[2]) == null || !UICamera.Click(null))
                     {
                         Out.WriteLine("nothing to tap at " + line.Substring(4));
+                    }
+                    break;
+                case "press":
+                case "release":
+                    if (!UICamera.Press(NGUIScreen.Find(parts[1]), parts[0] == "press"))
+                    {
+                        Out.WriteLine("nothing to press at " + parts[1]);
                     }
                     break;
                 case "key":
