@@ -151,12 +151,14 @@ public class CityHudTests
 }
 
 // After the login Global sends C2SHeartBeat every 4 s (InvokeRepeating "SendHeartBeat"); the server stand-in logs each
-// request it gets on standard output.
+// request it gets on standard output. Going back to login stops it, so a new login starts one heartbeat again.
 [Collection("city")]
 public class HeartbeatTests
 {
-    [Fact]
-    public void TheServerSeesTheHeartbeat()
+    const string Beat = "request 87:\nC2SHeartBeat {";
+
+    // What the server stand-in logs while the game runs until the condition holds (given what was logged so far).
+    static string ServerLog(Func<string, bool> until, float seconds)
     {
         StringWriter log = new StringWriter();
         TextWriter stdout = Console.Out;
@@ -167,13 +169,34 @@ public class HeartbeatTests
             {
                 lock (Console.Out)
                 {
-                    return log.ToString().Contains("request 87:\nC2SHeartBeat {");
+                    return until(log.ToString());
                 }
-            }, 10f);
+            }, seconds);
         }
         finally
         {
             Console.SetOut(stdout);
         }
+        return log.ToString();
+    }
+
+    [Fact]
+    public void TheServerSeesTheHeartbeat()
+    {
+        ServerLog(log => log.Contains(Beat), 10f);
+    }
+
+    [Fact]
+    public void BackToLoginStopsTheHeartbeat()
+    {
+        BootedGame.Click("MainUI/BasePanel/Top_Anchor/Tweener/PlayerInfo/PlayerButton");
+        BootedGame.Click("MainUI/OptionPanel/EventReceiver/Main/BackLogin");
+        BootedGame.RunUntil(() => BootedGame.Shown("LoginUI/login/Enter"));
+        DateTime end = DateTime.Now.AddSeconds(6);
+        Assert.DoesNotContain(Beat, ServerLog(log => DateTime.Now > end, 10f));
+
+        UICamera.Type(NGUIScreen.Find("LoginUI/login/Account"), "aria");
+        BootedGame.Click("LoginUI/login/Enter");
+        BootedGame.RunUntil(() => BootedGame.Label("MainUI/BasePanel/Top_Anchor/Tweener/PlayerInfo/Name") != "");
     }
 }
