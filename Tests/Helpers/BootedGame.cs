@@ -17,7 +17,6 @@ public class BootedGame : IDisposable
     public BootedGame()
     {
         const string replies = "stubs/GameServer/replies/sample";
-        const string account = "aria";
         int httpPort = FreePort();
         Http_ = Process.Start(new ProcessStartInfo("python3", "-m http.server " + httpPort + " --bind 127.0.0.1 --directory " + Path.Combine(Root, "002_Assets/src/ServerData"))
         {
@@ -37,6 +36,12 @@ public class BootedGame : IDisposable
 
         PlayerLoop.Reset();
         PlayerLoop.LoadFirstScene("update", () => PlayerLoop.CreateSceneObject("UpdateResource").AddComponent<UpdateResource>());
+        LogIn("aria");
+    }
+
+    // A person on the login screen logs in with that account; returns when the city's HUD shows the player's name.
+    public static void LogIn(string account)
+    {
         RunUntil(() => NGUIScreen.Find("LoginUI/login/Enter") != null);
         UICamera.Type(NGUIScreen.Find("LoginUI/login/Account"), account);
         UICamera.Click(NGUIScreen.Find("LoginUI/login/Enter"));

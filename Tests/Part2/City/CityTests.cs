@@ -195,8 +195,6 @@ public class HeartbeatTests
         DateTime end = DateTime.Now.AddSeconds(6);
         Assert.DoesNotContain(Beat, ServerLog(log => DateTime.Now > end, 10f));
 
-        UICamera.Type(NGUIScreen.Find("LoginUI/login/Account"), "aria");
-        BootedGame.Click("LoginUI/login/Enter");
-        BootedGame.RunUntil(() => BootedGame.Label("MainUI/BasePanel/Top_Anchor/Tweener/PlayerInfo/Name") != "");
+        BootedGame.LogIn("aria");
     }
 }
