@@ -52,6 +52,13 @@ public class CompetitionProgressTests
             Assert.EndsWith("四强赛尚未开始", BootedGame.Label("Global/NoticeBar"));
             Assert.Equal("伊恩", BootedGame.Label(Progress + "8Players/0/Hero/Name"));
             Assert.Null(NGUIScreen.Find(Progress + "4Players/0/Hero/Name"));
+            // nor do the 10-second refreshes bring the notice back: she stays on group B
+            Run(2.1f);
+            for (int i = 0; i < 110; i++)
+            {
+                Run(0.1f);
+                Assert.DoesNotContain("四强赛尚未开始", NGUIScreen.Dump());
+            }
         }
         finally
         {

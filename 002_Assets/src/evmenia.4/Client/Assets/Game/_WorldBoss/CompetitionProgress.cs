@@ -69,7 +69,7 @@ public class CompetitionProgress : MonoBehaviour
     {
         SetActive(true);
         initTab();
-        ReFreshTabel();
+        ReFreshTabel(NowGroup_);
         ShowNotice();
     }
 
@@ -321,21 +321,21 @@ public class CompetitionProgress : MonoBehaviour
     }
     private void OnTabelClick()
     {
-        NowGroup_ = int.Parse(UIEventTrigger.current.name);
-        ReFreshTabel();
+        ReFreshTabel(int.Parse(UIEventTrigger.current.name));
     }
 
 
 
-    private void ReFreshTabel()
+    private void ReFreshTabel(int group)
     {
-        if (NowGroup_ == 4 && StrongestKingSys.Process < 4)
+        if (group == 4 && StrongestKingSys.Process < 4)
         {
             Global.Instance.SetNotice(Global.GetSysNotice(400110));
             return;
         }
         else
         {
+            NowGroup_ = group;
             for (int i = 0; i < MAX_OCC_COUNT; i++)
             {
                 Tabs_[i].SetBackground(i == NowGroup_ ? "button_1_1" : "button_1_2");
