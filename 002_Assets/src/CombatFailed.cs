@@ -88,6 +88,7 @@ public class CombatFailed : UIPanelBehaviour, IFormationPanel
         BtnRetry_.SetClickTrigger( OnButtonClick );
         BtnGetNewHero_.SetClickTrigger( OnButtonClick );
         BtnLevelupHero_.SetClickTrigger( OnButtonClick );
+        BtnSkillLevelup_.SetClickTrigger( OnButtonClick );
         StatisticsButton_.SetClickTrigger( OnButtonClick );
 
         StatisticsPanel_ = t.FindChild("Statistics").gameObject;

@@ -185,7 +185,7 @@ public class DungeonTests
             Assert.Equal("icon_LOST", Sprite("DungeonUI/CombatFailed/Statistics/Player/Win"));
             Assert.Equal("哥布林首领", BootedGame.Label("DungeonUI/CombatFailed/Statistics/Enemy/2/Name"));
 
-            BackToTown("DungeonUI/CombatFailed/Exit");
+            BackToTown("DungeonUI/CombatFailed/Normal/SkillupHero");   // a way to grow stronger: to the town
             Assert.Equal(3, PlayerSys.GetMap(3004).Score);      // a loss keeps the stars
         }
         finally
