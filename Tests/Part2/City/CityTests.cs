@@ -17,6 +17,7 @@ public class CityTests
         Assert.True(UICamera.Click(NGUIScreen.Find(Hud + button)), button);
         BootedGame.Run(0.3f);
         Assert.True(NGUIScreen.Find(panel) != null, button + " opens " + typeof(T).Name);
+        Assert.True((NGUIScreen.Find(Hud + button) != null) == (typeof(T) == typeof(ChatPanel)), "the HUD under " + panel);   // the chat leaves it
         UIManager.ClosePanel<T>();
         BootedGame.Run(0.3f);
         Assert.Null(NGUIScreen.Find(panel));

@@ -1,15 +1,18 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using ZalbeVik.Moblie;
 
 /// <summary>
 /// 界面基类。界面预制体的根节点挂脚本，子节点 EventReceiver 放界面内容：
 /// 显示、隐藏（SetActive）都作用在 EventReceiver 上，根节点保持激活，协程照常运行。
+/// 内容直接挂在根节点下的界面（如底框 BasePanel 的各 Anchor）：隐藏时收起根节点下显示着的子节点，显示时放回。
 /// 由 UIManager.ShowPanel / ClosePanel 打开、关闭；事件在创建时注册，销毁时注销。
 /// </summary>
 public class UIPanelBehaviour : MonoBehaviour
 {
     protected GameObject EventReceiver_;
+    private List<GameObject> Hidden_ = new List<GameObject>();
 
     // 界面通用的关闭按钮 EventReceiver/CloseButton（用到时才找）
     protected GameObject CloseBtn_
@@ -42,6 +45,24 @@ public class UIPanelBehaviour : MonoBehaviour
 
     public void SetActive(bool active)
     {
+        if (!active)
+        {
+            foreach (Transform child in transform)
+            {
+                if (child.gameObject.activeSelf)
+                {
+                    Hidden_.Add(child.gameObject);
+                }
+            }
+        }
+        foreach (GameObject go in Hidden_)
+        {
+            go.SetActive(active);
+        }
+        if (active)
+        {
+            Hidden_.Clear();
+        }
         EventReceiver_.SetActive(active);
     }
 
