@@ -9,6 +9,9 @@ namespace UnityEngine
     // A placeholder stands for a prefab or scene object that does not exist here. Find/FindChild on it create the
     // missing path, GetComponent adds what is asked for, and a component added to it gets its serialized fields of
     // GameObject/Component types filled with placeholder children named after the fields (the "inspector fields").
+    // A field of one of the component's own assembly's scripts (a game script's field of another game script) stays
+    // empty: the game adds those scripts itself (in Awake, or its creator right after AddComponent), and a filled
+    // one would be a second, live copy with its own life cycle.
     internal static class Placeholders
     {
         const int MaxFillDepth = 4;
@@ -105,7 +108,7 @@ namespace UnityEngine
                         f.SetValue(c, CreatePath(c.transform, f.Name));
                     }
                     else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(Component)
-                        && ft != typeof(Behaviour) && ft != typeof(MonoBehaviour))
+                        && ft != typeof(Behaviour) && ft != typeof(MonoBehaviour) && ft.Assembly != c.GetType().Assembly)
                     {
                         GameObject child = CreatePath(c.transform, f.Name).GameObject_;
                         f.SetValue(c, child.GetComponent(ft));
