@@ -10,6 +10,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -224,6 +225,12 @@ public static class Program
                 replies = new List<Reply>();
             }
             replies = replies.FindAll(r => r.Answers(request));
+            List<int[]> asked = replies.ConvertAll(r => r.Asked);
+            replies = replies.FindAll(r => r.Answer == Math.Min(r.Asked[0], r.Asked[1]));
+            foreach (int[] a in asked.Distinct())
+            {
+                a[0]++;
+            }
             if (replies.Exists(r => r.Drop && r.After <= 0))
             {
                 PushRound_++;

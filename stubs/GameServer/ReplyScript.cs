@@ -8,6 +8,9 @@
 //                                                came on (the server's own news: a match found, the fight's turns)
 //   drop [after <seconds>]                       this request drops the pushes still waiting (a cancelled match)
 //   close [after <seconds>]                      the PvP server closes the client's connection (its waiting pushes go)
+//   then                                         the replies after it answer the next request of this 'on', those
+//                                                after the last 'then' every later one (sweep all: 'reply ...
+//                                                then reply 66 S2CWipeOut { success: false }', the entries run out)
 //   change <id> <message> { ... }                changes the reply <id> that an earlier file listed for this request:
 //                                                a field is set, a sub-message changed in place, a repeated field
 //                                                added to, and 'list <n> { ... }' changes its element n (a folder of
@@ -32,6 +35,8 @@ public class Reply
     public float After;                        // seconds after the request
     public bool Drop;                          // 'drop': no message, the waiting pushes go
     public bool Close;                         // 'close': no message, the PvP connection is closed
+    public int Answer;                         // which answer of its 'on' (the 'then's before it)
+    public int[] Asked;                        // its 'on''s requests so far and its last answer (shared by its replies)
 
     public bool Answers(ProtoMessage request)
     {
@@ -71,6 +76,7 @@ public class ReplyScript
         int request = -1;
         ProtoMessage when = null;
         List<FieldInfo> whenFields = null;
+        int[] asked = null;
         while (script.Pos_ < script.Tokens_.Count)
         {
             string word = script.Next();
@@ -87,6 +93,7 @@ public class ReplyScript
                 }
                 when = null;
                 whenFields = null;
+                asked = new int[2];
                 if (script.Peek() == "{")
                 {
                     script.Next();
@@ -115,7 +122,13 @@ public class ReplyScript
                 }
                 reply.When = when;
                 reply.WhenFields = whenFields;
+                reply.Asked = asked;
+                reply.Answer = asked[1];
                 script.Replies[request].Add(reply);
+            }
+            else if (word == "then" && request >= 0)
+            {
+                asked[1]++;
             }
             else if (word == "change" && request >= 0)
             {
