@@ -1,6 +1,6 @@
 // Stand-in for the Unity player (the host example): it does Unity's part and no more. It puts UpdateResource in the
 // first scene, runs frames, and reads a person's actions line by line from standard input or from the file given:
-//   click <path>          a click on the UI object at that path of the screen dump
+//   click <path>          a click on the UI object at that path of the screen dump (none there: nothing is clicked)
 //   type <path> <text>    types text into the input field at that path
 //   tap <tag> <name>      a touch on the scene model of that tag and name (a building "FuncBuilding 7", a level
 //                         mark "Level 2"), given to what takes the touches that no UI widget took
@@ -67,7 +67,8 @@ public static class Program
             switch (parts[0])
             {
                 case "click":
-                    if (!UICamera.Click(NGUIScreen.Find(parts[1])))
+                    GameObject target = NGUIScreen.Find(parts[1]);
+                    if (target == null || !UICamera.Click(target))
                     {
                         Out.WriteLine("nothing to click at " + parts[1]);
                     }
