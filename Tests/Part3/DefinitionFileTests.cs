@@ -93,12 +93,14 @@ public class DefinitionFileTests
         role.standType = RoleConfig.StandType.Creep;
         role.castingAttackSkill = "att3";
         role.baseAni.animations.Add("stand", "res\\ani\\stand.animation", 0);
+        role.baseLook.baseLook.Add("res\\module\\knight.module");
 
         RoleConfig back = new RoleConfig(new MemoryStream(role.ToBytesXml()));
 
         Assert.Equal(1001, back.apprid);
         Assert.Equal(RoleConfig.StandType.Creep, back.standType);
         Assert.Equal("res\\ani\\stand.animation", back.baseAni.animations[0].path);
+        Assert.Equal("res\\module\\knight.module", back.baseLook.baseLook[0]);
         Assert.Equal("att3", back.GetSkillActionBySkillType(4));
         Assert.Equal(string.Empty, back.GetSkillActionBySkillType(9));
     }

@@ -14,10 +14,16 @@
 // With --bench first, the first scene holds the battle effect test bench (EditorSupport.BattleController) instead,
 // with five blank characters on each side as its editor window placed them (their art is missing); its screen also
 // lists where the characters stand.
+// With --defs <model> <role>, it reads an old model definition (OldDef.ModelInfo) and a role definition (RoleConfig) in
+// their XML form (003's definition library, whose callers are the editor's model tools), prints them, and prints the
+// new Model that Convertor makes of the old one (examples/knight.module, examples/knight.role).
 using System;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
+using OldDef;
 using UnityEngine;
+using ZalbeVik;
 
 public static class Program
 {
@@ -28,6 +34,11 @@ public static class Program
 
     public static int Main(string[] args)
     {
+        if (args.Length == 3 && args[0] == "--defs")
+        {
+            PrintDefinitions(args[1], args[2]);
+            return 0;
+        }
         bool bench = args.Length > 0 && args[0] == "--bench";
         if (bench)
         {
@@ -147,6 +158,44 @@ public static class Program
         {
             EditorSupport.BattleController.Instance.SetLeftCharacter(PlayerLoop.CreateSceneObject("Left" + i), ScriptableObject.CreateInstance<ZalbeVik.Moblie.Character>());
             EditorSupport.BattleController.Instance.SetRightCharacter(PlayerLoop.CreateSceneObject("Right" + i), ScriptableObject.CreateInstance<ZalbeVik.Moblie.Character>());
+        }
+    }
+
+    static void PrintDefinitions(string modelFile, string roleFile)
+    {
+        ModelInfo old = ModelInfo.ReadXml(modelFile);
+        Out.WriteLine("model " + old.name + ": mesh " + old.meshPath + ", bones " + old.bonesInfoPath + ", layer " + old.layer
+            + ", rotation " + old.rotation_ + ", sounds " + old.Attmusicpath + " " + old.Hitmusicpath + ", blade light " + old.nearDistance + " to " + old.farDistance);
+        foreach (OldDef.MaterialInfo mat in old.materials)
+        {
+            Out.WriteLine("  material " + mat.materialPath + ": " + mat.textureInfo.Count + " textures, " + mat.transInfo.Count + " values, " + mat.colorInfo.Count + " colours");
+        }
+        foreach (TXeffectInfo fx in old.TXeffect)
+        {
+            Out.WriteLine("  effect " + fx.TXpath + " on " + fx.boneName + " at " + fx.TXposition_ + (fx.Active ? "" : " (off)"));
+        }
+        RoleConfig role = new RoleConfig();
+        role.ReadFromResource9Z(roleFile);
+        Out.WriteLine("role " + role.name + " (appearance " + role.apprid + "): bones " + role.roleBone + ", " + role.standType + ", scale " + role.scale
+            + ", looks " + string.Join(" ", role.baseLook.baseLook) + ", attack " + role.normalAttack + ", casting attack " + role.castingAttackSkill);
+        foreach (RoleConfigBase.AnimationData ani in role.baseAni.animations)
+        {
+            Out.WriteLine("  animation " + ani.index + " " + ani.name + ": " + ani.path);
+        }
+        Out.WriteLine("converted Model:");
+        PrintFields(Convertor.ConvertModelAsset(old), "  ");
+    }
+
+    static void PrintFields(object o, string indent)
+    {
+        foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+        {
+            Array list = f.GetValue(o) as Array;
+            Out.WriteLine(indent + f.Name + (list == null ? ": " + f.GetValue(o) : " (" + list.Length + ")"));
+            for (int i = 0; list != null && i < list.Length; i++)
+            {
+                PrintFields(list.GetValue(i), indent + "  ");
+            }
         }
     }
 
