@@ -48,6 +48,14 @@ public class BootedGame : IDisposable
         RunUntil(() => Label("MainUI/BasePanel/Top_Anchor/Tweener/PlayerInfo/Name") != "");
     }
 
+    // From the city back to the login screen, as the option panel's BackLogin does it.
+    public static void BackToLogin()
+    {
+        Click("MainUI/BasePanel/Top_Anchor/Tweener/PlayerInfo/PlayerButton");
+        Click("MainUI/OptionPanel/EventReceiver/Main/BackLogin");
+        RunUntil(() => Shown("LoginUI/login/Enter"));
+    }
+
     public static string Label(string path)
     {
         GameObject go = NGUIScreen.Find(path);

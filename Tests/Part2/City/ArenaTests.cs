@@ -132,4 +132,24 @@ public class ArenaTests
             PlayerInfo.Instance.Level = level;
         }
     }
+
+    // No challenge left: Reset asks for the first reset's price (consumption maintype 1) before anything is sent.
+    [Fact]
+    public void ResetAsksThePriceFirst()
+    {
+        int times = ArenaSys.Time;
+        try
+        {
+            OpenArena();
+            ArenaSys.Time = 0;
+            Click(Main + "ResetButton");
+            Assert.Equal("是否花费50钻石重置竞技场挑战次数？", BootedGame.Label("Global/Anchor/UINotice/Label"));
+            Click("Global/Anchor/UINotice/Cancel");
+            CloseArena();
+        }
+        finally
+        {
+            ArenaSys.Time = times;
+        }
+    }
 }

@@ -91,6 +91,25 @@ public class CityTests
         }
         Assert.Null(NGUIScreen.Find(Hud + "CG_Anchor/Top_Anchor/SkipButton"));
     }
+
+    // The game server not answering (a port nobody listens on): the login says so and stays on the login screen.
+    [Fact]
+    public void ALoginWithNoGameServerSaysSo()
+    {
+        BootedGame.BackToLogin();
+        try
+        {
+            RuntimeSetting.GameServerPort = 9;
+            BootedGame.Click("LoginUI/login/Enter");
+            BootedGame.RunUntil(() => BootedGame.Label("Global/NoticeBar").EndsWith("无法连接服务器，请检查网络"), 10f);
+            Assert.True(BootedGame.Shown("LoginUI/login/Enter"));
+        }
+        finally
+        {
+            RuntimeSetting.GameServerPort = 9100;
+            BootedGame.LogIn("aria");
+        }
+    }
 }
 
 // The city HUD (UICityPanel) kept up to date by the server's property sync (handler 18): the energy bought with
@@ -189,9 +208,7 @@ public class HeartbeatTests
     [Fact]
     public void BackToLoginStopsTheHeartbeat()
     {
-        BootedGame.Click("MainUI/BasePanel/Top_Anchor/Tweener/PlayerInfo/PlayerButton");
-        BootedGame.Click("MainUI/OptionPanel/EventReceiver/Main/BackLogin");
-        BootedGame.RunUntil(() => BootedGame.Shown("LoginUI/login/Enter"));
+        BootedGame.BackToLogin();
         DateTime end = DateTime.Now.AddSeconds(6);
         Assert.DoesNotContain(Beat, ServerLog(log => DateTime.Now > end, 10f));
 

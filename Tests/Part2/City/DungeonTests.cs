@@ -216,7 +216,37 @@ public class DungeonTests
         Assert.Equal("今日挑战次数已用完", NGUIText.StripSymbols(BootedGame.Label("Global/Anchor/UINotice/Label")));
         Click("Global/Anchor/UINotice/Ok");
 
+        // the entries bought back: the day's first reset of a map (vip_type 11, consumption maintype 30)
+        Click("MainUI/WipeOut/Main/BuyButton");
+        Assert.Equal("是否花费50钻石重置挑战次数？（今日已重置0次）", NGUIText.StripSymbols(BootedGame.Label("Global/Anchor/UINotice/Label")));
+        Click("Global/Anchor/UINotice/Cancel");
+
         Click("MainUI/WipeOut/Main/CloseButton");
         CloseDungeonMap();
+    }
+
+    // The fight's controls: Auto lets the AI play the player's heroes (from level 5); Pause -> GiveUp asks, then
+    // leaves the fight for the chapter map (from level 10, function 14).
+    [Fact]
+    public void AutoPlaysTheFightAndPauseGivesItUp()
+    {
+        try
+        {
+            OpenDungeonMap();
+            Click(Main + "Monsterlist/2");
+            EnterShownMap();
+            Click("DungeonUI/BasePanel/Bottom_Anchor/Controler/AutoButton");
+            Assert.True(DungeonSceneDisplay.Instance.AutoFight);
+
+            Click("DungeonUI/BasePanel/Bottom_Anchor/Controler/PauseButton");
+            Click("DungeonUI/BasePanel/Center_Anchor/Explain/GiveUp");
+            Assert.Equal("确定放弃本场战斗吗？", NGUIText.StripSymbols(BootedGame.Label("Global/Anchor/UINotice/Label")));
+            BackToTown("Global/Anchor/UINotice/Ok");
+            Assert.Equal("第一章", BootedGame.Label(Main + "Titletext"));
+        }
+        finally
+        {
+            LeaveFight();
+        }
     }
 }
