@@ -43,6 +43,19 @@ public class EquipmentTests
     }
 
     [Fact]
+    public void EveryHeroComesWithHisEquipmentAndTheTopLevelSaysSo()
+    {
+        UICityManager.Instance.ShowHeroDetailsPanel(1);
+        BootedGame.Run(0.5f);
+        Click(Role + "Equips/1");                                   // the archer's robe, at its top level
+        Assert.Equal("学徒法袍 +2", BootedGame.Label(Upgrade + "Equip/Name"));
+        Click(Upgrade + "RefineButton");
+        Assert.EndsWith("装备已精炼到最高等级", BootedGame.Label("Global/Anchor/UINotice/Label"));
+        Click("Global/Anchor/UINotice/Ok");
+        Click("MainUI/HeroDetailsPanel/EventReceiver/MainProperty/CloseButton");
+    }
+
+    [Fact]
     public void FragmentsMakeARuneThatTheHeroSetsAndTooFewSaySo()
     {
         UICityManager.Instance.ShowHeroDetailsPanel(1);
