@@ -121,6 +121,10 @@ public class HeroTests
         Assert.Equal("icon_x", NGUIScreen.Find(Role + "Stars/1").GetComponent<UISprite>().spriteName);
         Assert.Equal("22/30", BootedGame.Label(Main + "HeroStarUp/NumLabel"));
         Assert.Equal("哥布林首领", BootedGame.Label(Main + "HeroStarUp/MapInfo/0/NameLabel"));
+        // 12 souls left of the 20 that the third star takes
+        Click(Main + "HeroStarUp/StarupButton");
+        Assert.EndsWith("灵魂石不足，无法升星", BootedGame.Label("Global/Anchor/UINotice/Label"));
+        Click("Global/Anchor/UINotice/Ok");
         CloseHero();
 
         OpenHero(1, 3);

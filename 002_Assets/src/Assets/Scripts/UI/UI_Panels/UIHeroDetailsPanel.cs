@@ -286,7 +286,7 @@ public class HeroStarUpPanel
             return;
         }
         MiscReference miscRef = GlobalConfig.GetMiscReference((int)MISC_CONFIG_LINE.MISCLINE_ROLE_NUMBER, role.Star + 1);
-        if (miscRef != null && SoulNum_ < miscRef.amount)
+        if (miscRef != null && PackageSys.GetCount(refer.id) < miscRef.amount)
         {
             UINotice.Instance.ShowNotice(Global.GetSysNotice(500307), true, UIWidget.Pivot.Center);
             return;
