@@ -5,9 +5,9 @@ using static BootedGame;
 
 // The abysm from the city (tap FuncBuilding 3): AbysmPanel's layers (UIRoleInAbysmSelect), a layer's holds and their
 // difficulties (UIRoleInAbysmMain), locking a layer by its first fight (AbysmSys, requests 226/227, whose handlers
-// HttpGameNetwork now registers), the abysm team with its saved HP and rage in FormationPanel, and a passed layer's
-// first award. It opens at level 20 (NoviceGuideDef's Abyss rule), so the tests lift the sample player's level.
-// Data: the abysm rows of reference.txt, the snapshot's abysm part (login.txt), replies/sample/abysm.txt.
+// HttpGameNetwork now registers), the abysm team with its saved HP and rage in FormationPanel and in its fight, and a
+// passed layer's first award. It opens at level 20 (NoviceGuideDef's Abyss rule), so the tests lift the sample player's
+// level. Data: the abysm rows of reference.txt, the snapshot's abysm part (login.txt), replies/sample/abysm.txt.
 [Collection("city")]
 public class AbysmTests
 {
@@ -50,6 +50,19 @@ public class AbysmTests
         }
     }
 
+    // The fight's head bar of the hero of that name: its HP and rage (null while it is not shown).
+    static float[] Head(string name)
+    {
+        foreach (Transform head in NGUIScreen.Find("DungeonUI").transform)
+        {
+            if (head.name.StartsWith("HeadUI_") && NGUIText.StripSymbols(head.Find("Name").GetComponent<UILabel>().text) == name)
+            {
+                return new[] { head.Find("PlayerHp").GetComponent<UISlider>().value, head.Find("RageBar").GetComponent<UISlider>().value };
+            }
+        }
+        return null;
+    }
+
     [Fact]
     public void TheAbysmWaitsForLevel20()
     {
@@ -59,7 +72,7 @@ public class AbysmTests
     }
 
     [Fact]
-    public void TheFirstFightOfALayerLocksItAndLinesUpTheAbysmTeamWithItsSavedHpAndRage()
+    public void TheFirstFightOfALayerLocksItAndTheAbysmTeamFightsWithItsSavedHpAndRage()
     {
         AtLevel20(() =>
         {
@@ -90,6 +103,16 @@ public class AbysmTests
             Assert.Equal(50f / 300f, Bar(Formation + "Formation/Player/2/RageBar"), 3);
             Assert.Equal(0f, Bar(Formation + "Role/List/Grid/103/HpBar"));          // the mage fell: he sits out
             Assert.True(AbysmSys.Roles[103].IsDead());
+
+            // the fight starts with them (BattleSys.OnMapInfo), then the abysm again
+            Click(Formation + "Formation/Fight");
+            RunUntil(() => Shown("DungeonUI/FpsLabel") && Head("弓手") != null);
+            float[] archer = Head("弓手");
+            Assert.Equal(0.4f, archer[0], 2);
+            Assert.Equal(50f / 300f, archer[1], 2);
+            FightToTheEnd("DungeonUI/LevelAccomplishReward/SpecialAward/ConfirmButton");
+            Click("DungeonUI/LevelAccomplishReward/SpecialAward/ConfirmButton");
+            RunUntil(() => Shown(Panel + "Main/BackButton"));
         });
     }
 

@@ -331,6 +331,11 @@ public static class BattleSys
             proto.Role role = mapInfo.player_roles(i);
             ClientRole clientRole = new ClientRole();
             clientRole.ReadFromProto(role);
+            if (CurBattleType == BattleType.Absysm)
+            {
+                clientRole.Hp = AbysmSys.GetRole(role.id).Hp;
+                clientRole.Rage = AbysmSys.GetRole(role.id).Rage;
+            }
             clientRole.inFightId = clientRole.BattleIndex + mapInfo.my_snprefix;
             PlayerTeams[clientRole.BattleIndex] = clientRole;
         }
