@@ -3,8 +3,9 @@ using Xunit;
 
 // Quests: the quests of the login snapshot in the city's task (main) and reward (everyday) lists, progress computed
 // from the player (level, heroes, equipment) or sent by the server (map passes); a finished quest submitted (52,
-// stubs/GameServer/replies/sample/quests.txt) shows its award in PrizeNotice and leaves the list; an unfinished one
-// is not sent; the go-to button; the strongest-king quests, opened from the strongest-king panel.
+// stubs/GameServer/replies/sample/quests.txt) shows its award in PrizeNotice and leaves the list; a refused one shows
+// the notice and stays; an unfinished one is not sent; the go-to button; the strongest-king quests, opened from the
+// strongest-king panel.
 [Collection("city")]
 public class QuestTests
 {
@@ -87,6 +88,19 @@ public class QuestTests
         BootedGame.Run(1f);
         Assert.Null(NGUIScreen.Find(Prize + "/Content"));
         Assert.NotNull(Row("DragQuestPanel", "拥有5名英雄"));
+        CloseQuests("DragQuestPanel");
+    }
+
+    [Fact]
+    public void RefusedSubmissionShowsTheNoticeAndKeepsTheQuest()
+    {
+        OpenTasks();
+        BootedGame.ServerSends(53, new proto.S2CSubmitQuest { quest_id = 2, success = false });
+        Assert.Equal("领取失败", NGUIText.StripSymbols(BootedGame.Label("Global/Anchor/UINotice/Label")));
+        Assert.NotNull(Row("DragQuestPanel", "拥有5名英雄"));
+        Assert.False(QuestSys.CheckQuestComplete(2));
+
+        UICamera.Click(NGUIScreen.Find("Global/Anchor/UINotice/Ok"));
         CloseQuests("DragQuestPanel");
     }
 

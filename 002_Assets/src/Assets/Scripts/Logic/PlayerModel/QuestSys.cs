@@ -298,7 +298,7 @@ public static class QuestSys
         succ.Parse(raw, 0, size);
         Global.PlayUISound("receive", Vector3.zero, false);
 
-        if(!Remove(succ.quest_id))
+        if(succ.success && !Remove(succ.quest_id))
         {
             Debug.Log("can not find quest,id:" + succ.quest_id);
             return;
@@ -314,7 +314,8 @@ public static class QuestSys
 
         if (index < 0 || index >= QuestMask.Length) { Debug.Log("QuestID out of range"); return; }
 
-        QuestMask[index] |= (byte)(1 << bitPos);
+        if (succ.success)
+            QuestMask[index] |= (byte)(1 << bitPos);
 
         if (EventSubmitQuest != null)
             EventSubmitQuest(succ);
