@@ -139,7 +139,7 @@ public class StrongestKingTests
     }
 
     [Fact]
-    public void FightIsRefusedOutsideTheHoursAndWhenTheChallengesAreUsed()
+    public void FightIsRefusedOutsideTheHoursAndWhenTheChallengesAreUsedElseItAsksForAMatch()
     {
         DateTime now = Global.GetServerTime();
         int times = StrongestKingSys.Times;
@@ -160,11 +160,20 @@ public class StrongestKingTests
                 Click("MainUI/FormationPanel/EventReceiver/Formation/Fight");
                 Assert.EndsWith("今日挑战次数已用完", BootedGame.Label("Global/NoticeBar"));
                 Assert.False(PVPManager.Instance.IsMatching);
+
+                // within them, with a challenge left: the match, and the fight will come back to this panel
+                StrongestKingSys.Times = 2;
+                Click("MainUI/FormationPanel/EventReceiver/Formation/Fight");
+                BootedGame.RunUntil(() => PVPManager.Instance.IsMatching);     // no match found: the sample has none
+                Assert.Equal(LastWindowType.Strongest, Global.gLastWindType);
             }
             finally
             {
                 Global.SetServerTime(now);
                 StrongestKingSys.Times = times;
+                PVPManager.Instance.LoginOutPVP();
+                PVPManager.Instance.IsMatching = false;
+                Global.gLastWindType = LastWindowType.None;
             }
         });
     }

@@ -469,6 +469,7 @@ public class StrongestKingPanel : UIPanelBehaviour ,IFormationPanel
                     if (StrongestKingSys.Times < 3)
                     {
                         StrongestKingSys.SendStartMatch();
+                        Global.gLastWindType = LastWindowType.Strongest;
                     }
                     else
                     {
@@ -494,6 +495,7 @@ public class StrongestKingPanel : UIPanelBehaviour ,IFormationPanel
                 if (StrongestKingSys.GetNowTimeStatus() == StrongestKingSys.NowTimeStatus.Fighting)
                 {
                     StrongestKingSys.SendStartMatch();
+                    Global.gLastWindType = LastWindowType.Strongest;
                 }
                 else
                 {
