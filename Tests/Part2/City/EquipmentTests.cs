@@ -49,6 +49,8 @@ public class EquipmentTests
         BootedGame.Run(0.5f);
         Click(Role + "Equips/1");                                   // the archer's robe, at its top level
         Assert.Equal("学徒法袍 +2", BootedGame.Label(Upgrade + "Equip/Name"));
+        Click(Role + "Equips/3");                                   // and his boots, the fourth slot
+        Assert.Equal("学徒布靴 +2", BootedGame.Label(Upgrade + "Equip/Name"));
         Click(Upgrade + "RefineButton");
         Assert.EndsWith("装备已精炼到最高等级", BootedGame.Label("Global/Anchor/UINotice/Label"));
         Click("Global/Anchor/UINotice/Ok");
