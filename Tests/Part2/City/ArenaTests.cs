@@ -133,23 +133,29 @@ public class ArenaTests
         }
     }
 
-    // No challenge left: Reset asks for the first reset's price (consumption maintype 1) before anything is sent.
+    // No challenge left: Reset asks for the first reset's price (consumption maintype 1) before anything is sent;
+    // confirmed, the server gives the 5 challenges back.
     [Fact]
-    public void ResetAsksThePriceFirst()
+    public void ResetAsksThePriceFirstThenGivesTheChallengesBack()
     {
         int times = ArenaSys.Time;
+        int resets = ArenaSys.ResetTimes, coins = PackageSys.GetCoins();
         try
         {
             OpenArena();
             ArenaSys.Time = 0;
             Click(Main + "ResetButton");
             Assert.Equal("是否花费50钻石重置竞技场挑战次数？", BootedGame.Label("Global/Anchor/UINotice/Label"));
-            Click("Global/Anchor/UINotice/Cancel");
+            Click("Global/Anchor/UINotice/Ok");
+            BootedGame.RunUntil(() => BootedGame.Label(Main + "Times") == "5/5");
+            Assert.Equal(1, ArenaSys.ResetTimes);
             CloseArena();
         }
         finally
         {
             ArenaSys.Time = times;
+            ArenaSys.ResetTimes = resets;
+            PackageSys.SetMoney(PackageSys.GetGold(), coins);
         }
     }
 }

@@ -195,7 +195,7 @@ public class DungeonTests
     }
 
     [Fact]
-    public void SweepingAThreeStarMapGivesItsAwardUntilItsEntriesAreUsed()
+    public void SweepingAThreeStarMapGivesItsAwardUntilItsEntriesAreUsedThenBoughtBack()
     {
         OpenDungeonMap();
         Click(Main + "Monsterlist/2");
@@ -217,9 +217,13 @@ public class DungeonTests
         Click("Global/Anchor/UINotice/Ok");
 
         // the entries bought back: the day's first reset of a map (vip_type 11, consumption maintype 30)
+        int coins = PackageSys.GetCoins();
         Click("MainUI/WipeOut/Main/BuyButton");
         Assert.Equal("是否花费50钻石重置挑战次数？（今日已重置0次）", NGUIText.StripSymbols(BootedGame.Label("Global/Anchor/UINotice/Label")));
-        Click("Global/Anchor/UINotice/Cancel");
+        Click("Global/Anchor/UINotice/Ok");
+        BootedGame.RunUntil(() => NGUIText.StripSymbols(BootedGame.Label("MainUI/WipeOut/Main/Content/Time")) == "今日剩余次数：3/3");
+        Assert.Equal(1, PlayerSys.GetMap(3004).ResetTimes);
+        PackageSys.SetMoney(PackageSys.GetGold(), coins);
 
         Click("MainUI/WipeOut/Main/CloseButton");
         CloseDungeonMap();

@@ -41,8 +41,8 @@ public class StrongestKingTests
 
     static void OpenAtLevel25(Action test)
     {
-        int level = PlayerInfo.Instance.Level;
-        PlayerInfo.Instance.Level = 25;
+        int level = PlayerInfo.Instance.Level, before = PlayerInfo.Instance.before_level;
+        PlayerInfo.Instance.Level = PlayerInfo.Instance.before_level = 25;
         try
         {
             TapBuilding();
@@ -52,6 +52,7 @@ public class StrongestKingTests
         finally
         {
             PlayerInfo.Instance.Level = level;
+            PlayerInfo.Instance.before_level = before;
             UIManager.ClosePanel<FormationPanel>();
             UIManager.ClosePanel<StrongestKingPanel>();
             BootedGame.Run(0.3f);
@@ -139,7 +140,7 @@ public class StrongestKingTests
     }
 
     [Fact]
-    public void FightIsRefusedOutsideTheHoursAndWhenTheChallengesAreUsedElseItAsksForAMatch()
+    public void FightIsRefusedOutsideTheHoursAndWhenTheChallengesAreUsedElseTheMatchIsFoughtAndComesBackHere()
     {
         DateTime now = Global.GetServerTime();
         int times = StrongestKingSys.Times;
@@ -161,11 +162,13 @@ public class StrongestKingTests
                 Assert.EndsWith("今日挑战次数已用完", BootedGame.Label("Global/NoticeBar"));
                 Assert.False(PVPManager.Instance.IsMatching);
 
-                // within them, with a challenge left: the match, and the fight will come back to this panel
+                // within them, with a challenge left: the match (map 4201), the fight, and back to this panel
                 StrongestKingSys.Times = 2;
                 Click("MainUI/FormationPanel/EventReceiver/Formation/Fight");
-                BootedGame.RunUntil(() => PVPManager.Instance.IsMatching);     // no match found: the sample has none
-                Assert.Equal(LastWindowType.Strongest, Global.gLastWindType);
+                BootedGame.FightToTheEnd("DungeonUI/CombatEvaluation/Buttons/Exit");
+                Assert.True(BattleSys.CurrentMap.IsStrongestKing());
+                Click("DungeonUI/CombatEvaluation/Buttons/Exit");
+                BootedGame.RunUntil(() => BootedGame.Shown(Panel + "Main/FightButton"));
             }
             finally
             {
