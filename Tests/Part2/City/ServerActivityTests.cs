@@ -36,6 +36,10 @@ public class ServerActivityTests
             UICamera.Click(NGUIScreen.Find(Panel + "RechargeButton"));
             BootedGame.Run(0.3f);
             Assert.NotNull(NGUIScreen.Find("MainUI/RechargePanel/EventReceiver/List/Grid/0"));
+            UIManager.ClosePanel<RechargePanel>();
+
+            UICamera.Click(NGUIScreen.Find(Panel + "Activities/List/Grid/1"));       // the spending activity
+            Assert.Equal("累计消费10钻石", BootedGame.Label(Panel + "Content/List/Table/0/Notice"));
         }
         finally
         {
