@@ -210,7 +210,7 @@ public class BattleController : MonoBehaviour
 					GUILayout.EndHorizontal();
 				}
 
-				if (GUILayout.Button("普通攻击"))
+				if (GUILayout.Button("普通攻击") && SelectedLeftCharacter != null)
 				{
 					bCast0 = true;
 					caster = SelectedLeftCharacter;
@@ -219,7 +219,7 @@ public class BattleController : MonoBehaviour
 					
 					casterGroup = FriendlySkill_? GroupLeft_: GroupRight_;
 				}
-				if (GUILayout.Button("Spell"))
+				if (GUILayout.Button("Spell") && SelectedLeftCharacter != null)
 				{
 					bCast0 = true;
 					caster = SelectedLeftCharacter;
@@ -228,7 +228,7 @@ public class BattleController : MonoBehaviour
 					
 					casterGroup = FriendlySkill_? GroupLeft_: GroupRight_;
 				}
-				if (GUILayout.Button("Spell1"))
+				if (GUILayout.Button("Spell1") && SelectedLeftCharacter != null)
 				{
 					bCast0 = true;
 					caster = SelectedLeftCharacter;
@@ -237,7 +237,7 @@ public class BattleController : MonoBehaviour
 					
 					casterGroup = FriendlySkill_? GroupLeft_: GroupRight_;
 				}
-				if (GUILayout.Button("Spell2"))
+				if (GUILayout.Button("Spell2") && SelectedLeftCharacter != null)
 				{
 					bCast0 = true;
 					caster = SelectedLeftCharacter;
@@ -269,7 +269,7 @@ public class BattleController : MonoBehaviour
 					GUILayout.EndHorizontal();
 				}
 				
-				if (GUILayout.Button("普通攻击"))
+				if (GUILayout.Button("普通攻击") && SelectedRightCharacter != null)
 				{
 					bCast0 = true;
 					caster = SelectedRightCharacter;
@@ -278,7 +278,7 @@ public class BattleController : MonoBehaviour
 					
 					casterGroup = FriendlySkill_? GroupRight_: GroupLeft_;
 				}
-				if (GUILayout.Button("Spell"))
+				if (GUILayout.Button("Spell") && SelectedRightCharacter != null)
 				{
 					bCast0 = true;
 					caster = SelectedRightCharacter;
@@ -287,7 +287,7 @@ public class BattleController : MonoBehaviour
 					
 					casterGroup = FriendlySkill_? GroupRight_: GroupLeft_;
 				}
-				if (GUILayout.Button("Spell1"))
+				if (GUILayout.Button("Spell1") && SelectedRightCharacter != null)
 				{
 					bCast0 = true;
 					caster = SelectedRightCharacter;
@@ -296,7 +296,7 @@ public class BattleController : MonoBehaviour
 					
 					casterGroup = FriendlySkill_? GroupRight_: GroupLeft_;
 				}
-				if (GUILayout.Button("Spell2"))
+				if (GUILayout.Button("Spell2") && SelectedRightCharacter != null)
 				{
 					bCast0 = true;
 					caster = SelectedRightCharacter;
@@ -383,7 +383,7 @@ public class BattleController : MonoBehaviour
 	
 	public void TestBuff(UnityEngine.Object obj, string attackPoint)
 	{
-		GameObject go = SelectedLeftCharacter.Go;
+		GameObject go = SelectedLeftCharacter != null ? SelectedLeftCharacter.Go : null;
         if (!go)
 			return;
 		
@@ -456,6 +456,8 @@ public class BattleController : MonoBehaviour
 		
 
 		EditorCharacter mainTarget = group.GetCharacter(targetIndex);		
+		if (mainTarget == null)
+			yield break;
 		Vector3 castingPosition = caster.OrginPosition;
 
 		Vector3 targetFacing = (mainTarget.OrginPosition.x > 0) ? Vector3.left : Vector3.right;
