@@ -133,7 +133,7 @@ public abstract class CommonStorePanel : UIPanelBehaviour
 
             StoreItem storeItem = storeItems[i];
 
-            if (index >= Grid_.GetChildList().Count)
+            if (index >= StoreItems_.Count)
             {
                 GameObject prefab = Global.GetUITemplate("StoreListItem");
                 GameObject go = NGUITools.AddChild(Grid_.gameObject, prefab);
@@ -153,6 +153,11 @@ public abstract class CommonStorePanel : UIPanelBehaviour
             }
 
             ++index;
+        }
+
+        for (int i = index; i < StoreItems_.Count; ++i)
+        {
+            StoreItems_[i].SetActive(false);
         }
 
         Grid_.Reposition();
