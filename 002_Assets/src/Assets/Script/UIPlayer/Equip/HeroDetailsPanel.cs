@@ -553,7 +553,7 @@ public class HeroDetailsPanel : UIPanelBehaviour
             LevelLabel_.text = oldLevel.ToString();
             nowArg = GlobalConfig.GetLevelUpReference(oldLevel + 1);
             this.OldValue_ += Time.deltaTime * speed;
-            this.Exp_.text = Convert.ToInt32(nowArg.role_exp * (this.OldValue_ % 1.0f)) + " / " + nowArg.role_exp;
+            this.Exp_.text = nowArg == null ? "max" : Convert.ToInt32(nowArg.role_exp * (this.OldValue_ % 1.0f)) + " / " + nowArg.role_exp;
 
             if (this.OldValue_ > this.NowValue_)
             {
