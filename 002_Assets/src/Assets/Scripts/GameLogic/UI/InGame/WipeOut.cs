@@ -604,6 +604,9 @@ public class WipeOut : UIPanelBehaviour
     {
         Exp_.gameObject.SetActive(true);
         Gold_.gameObject.SetActive(true);
+        Index_ = 0;
+        LeftButton_.SetActive(false);
+        RightButton_.SetActive(false);
         StartCoroutine(Utility.NguiRollingIntLabel(Exp_, 0, exp, 1));
         StartCoroutine(Utility.NguiRollingIntLabel(Gold_, 0, gold, 1));
 
@@ -668,7 +671,7 @@ public class WipeOut : UIPanelBehaviour
     {
 
         int index = int.Parse(UIEventTrigger.current.gameObject.name);
-        var temItemReference = GlobalConfig.GetItemReference(AllItems_.ToList()[index].Value.refid);
+        var temItemReference = GlobalConfig.GetItemReference(AllItems_.ToList()[index + Index_].Value.refid);
         Vector3 temPos = UIBase.Current.Root.transform.position - new Vector3(-0.7f, 0, 0);
 
         UICityManager.Instance.TipNotice.SetPosition(temPos);
