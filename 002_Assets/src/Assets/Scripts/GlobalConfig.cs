@@ -630,7 +630,7 @@ public static class GlobalConfig
         List<proto.ItemReference> result = new List<proto.ItemReference>();
         foreach (KeyValuePair<int, proto.ItemReference> kv in ItemConfig)
         {
-            if (kv.Value.item_func == 1)
+            if (kv.Value.item_func == id)
             {
                 result.Add(kv.Value);
             }
@@ -686,7 +686,7 @@ public static class GlobalConfig
         proto.QuestReference quest = null;
         foreach (KeyValuePair<int, proto.QuestReference> kv in QuestConfig)
         {
-            if (kv.Value.condition == (int)proto.QuestConditionType.MapPass 
+            if (kv.Value.condition == condition 
                 && kv.Value.ib > 0)
             {
                 quest = kv.Value;
