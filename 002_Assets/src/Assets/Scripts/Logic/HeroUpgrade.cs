@@ -88,7 +88,7 @@ public class HeroAdvancePanel
         newRole.Grade = oldRole.Grade + 1;
         List<GradeReference> oldList = GlobalConfig.GetGradeReference(oldRole.Grade);
         List<GradeReference> newList = GlobalConfig.GetGradeReference(newRole.Grade);
-        if (oldList.Count == 0)
+        if (oldList.Count == 0 || newList.Count == 0)
         {
             Debug.Log("老英雄的品阶超过了新配置");
             return;
