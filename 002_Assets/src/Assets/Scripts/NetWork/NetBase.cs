@@ -204,20 +204,23 @@ public static class NetBase
     private static void OnConnectTimeout(object src, System.Timers.ElapsedEventArgs ar)
     {
         mConnectTimer.Enabled = false;
-        // if it is connected or closed, need not do it
-        if (!IsBeginConnect())
+        lock (mLock)
         {
-            return;
-        }
-        if (mSession == null)
-        {
-            return;
-        }
-        Global.Instance.SetSysNotice(6);
-        // inform the connector thread
-        mSession.mSocket.Close();
+            // if it is connected or closed, need not do it
+            if (!IsBeginConnect())
+            {
+                return;
+            }
+            if (mSession == null)
+            {
+                return;
+            }
+            Global.Instance.SetSysNotice(6);
+            // inform the connector thread
+            mSession.mSocket.Close();
 
-        mClientEvent.AddLast(new ClientEvent(mSession, ClientEventID.ConnectFail));
+            mClientEvent.AddLast(new ClientEvent(mSession, ClientEventID.ConnectFail));
+        }
     }
 
     private static void OnConnectSuccess(ClientEvent ce)
@@ -309,6 +312,11 @@ public static class NetBase
                 mSession.mSocket.Close();
                 mClientEvent.AddLast(new ClientEvent(mSession, ClientEventID.ConnectFail));
             }
+            catch (ObjectDisposedException ce)
+            {
+                // socket was closed by the timeout, which already reported the failure
+                Debug.Log(ce.Message);
+            }
         }
     }
 
@@ -351,6 +359,12 @@ public static class NetBase
 
                 // Complete
                 int nRecvSize = mSession.mSocket.EndReceive(ar);
+                if (nRecvSize == 0)
+                {
+                    mSession.mSocket.Close();
+                    mClientEvent.AddLast(new ClientEvent(mSession, ClientEventID.ConnectClose));
+                    return;
+                }
                 Array.Copy(mSession.mReceiveBuf, 0, mSession.mBuf, mSession.mReadAllSize, nRecvSize);
                 mSession.mReadAllSize += nRecvSize;
                 
