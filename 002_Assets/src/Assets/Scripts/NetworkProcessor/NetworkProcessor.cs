@@ -231,6 +231,7 @@ public sealed class NetworkProcessor : ISocektEvent
     {
         UnityEngine.Debug.Log("与服务器连接断开");
         this.SocketStatus_ = SocketStatus.E_SOCKET_CLOSED;
+        this.MsgIncompleteBuffer_ = null;
         if (null != this.OnCloseSocketEvent)
         {
             this.OnCloseSocketEvent();
