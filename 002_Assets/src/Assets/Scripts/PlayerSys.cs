@@ -206,7 +206,7 @@ public static class PlayerSys
             {
                 if (role1.DraugData == null)
                 {
-                    return 1;
+                    return role2.DraugData == null ? 0 : 1;
                 }
                 else if (role2.DraugData == null)
                 {
@@ -1952,7 +1952,7 @@ public static class PlayerSys
     public static void SetCustomSetting(Dictionary<string, string> dic)
     {
         C2SSetCustomSetting msg = new C2SSetCustomSetting();
-        StringMapString strMap = new StringMapString();
+        StringMapString strMap;
         foreach (KeyValuePair<string, string> kvp in dic)
         {
             if (Player.custom_setting_list.ContainsKey(kvp.Key))
@@ -1964,6 +1964,7 @@ public static class PlayerSys
                 Player.custom_setting_list.Add(kvp.Key, kvp.Value);
             }
 
+            strMap = new StringMapString();
             strMap.key = kvp.Key;
             strMap.value = kvp.Value;
             msg.add_list(strMap);
@@ -1973,6 +1974,7 @@ public static class PlayerSys
         {
             if (Player.custom_setting_list["Day"] != DateTime.Now.Day.ToString())
             {
+                strMap = new StringMapString();
                 strMap.key = "Day";
                 strMap.value = DateTime.Now.Day.ToString();
                 msg.add_list(strMap);
@@ -1980,6 +1982,7 @@ public static class PlayerSys
         }
         else
         {
+            strMap = new StringMapString();
             strMap.key = "Day";
             strMap.value = DateTime.Now.Day.ToString();
             msg.add_list(strMap);
