@@ -159,9 +159,17 @@ public class ActivityTests
         const string Rebate = Panel + "RebateShopPanel/";
         PlayerInfo p = PlayerInfo.Instance;
         List<ActivityState> states = new List<ActivityState>(p.activityStateList), all = new List<ActivityState>(p.ActivityList);
+        List<M2SActivity> rebates = new List<M2SActivity>(p.activityList);
         try
         {
+            // a second rebate activity, known (as after the login) before the panel builds its list: a cell of its
+            // own, framed when chosen
+            p.activityList.Add(p.activityList[0]);
+            UnityEngine.Object.DestroyImmediate(UICityManager.Instance.transform.FindChild("ActivityPanel").gameObject);
             Open("MainUI/BasePanel/TopRight_Anchor/SigninButton");
+            Click(Cells + "Activity_RebateShop|1");
+            Assert.NotNull(NGUIScreen.Find(Cells + "Activity_RebateShop|1/Frame"));
+            Assert.Null(NGUIScreen.Find(Cells + "Activity_RebateShop|0/Frame"));
             Click(Cells + "Activity_RebateShop|0");
             Assert.Equal("消费返利", Label(Rebate + "Title/TitleLabel"));
             Assert.Equal("150钻石", Label(Rebate + "Title/DiamondLabel"));
@@ -179,6 +187,8 @@ public class ActivityTests
             p.activityStateList.AddRange(states);
             p.ActivityList.Clear();
             p.ActivityList.AddRange(all);
+            p.activityList.Clear();
+            p.activityList.AddRange(rebates);
             Close();
         }
     }

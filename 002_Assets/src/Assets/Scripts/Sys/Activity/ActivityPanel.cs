@@ -164,7 +164,7 @@ public class ActivityPanel : UIPanelBehaviour
             default:
                 break;
         }
-        SelectFrameDic_.Add(type.ToString(), frame);
+        SelectFrameDic_.Add(activityCell.name, frame);
         frame.SetActive(false);
         ActivityList_.Reposition();
     }
