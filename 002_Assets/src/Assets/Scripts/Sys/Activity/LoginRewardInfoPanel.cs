@@ -41,7 +41,7 @@ public class LoginRewardInfoPanel
         DateTime dt = PlayerSys.GetNextTime(DailyTimeType.LoginReward);
         TimeSpan ts = Global.GetServerTime() - dt;
         int loginTimes = PlayerSys.GetLoginPrizeHistory();
-        if (loginTimes == 30)
+        if (loginTimes == 30 && ts.TotalDays > 0f)
         {
             loginTimes = 0;
         }
