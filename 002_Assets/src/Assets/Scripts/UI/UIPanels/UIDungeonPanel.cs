@@ -464,6 +464,7 @@ public class UIDungeonPanel : UIPanelBehaviour
 		SkillUseIndicator_.SetActive(false);
 		SkillSelected_.SetActive(false);
 		Action_.SetActive(true);
+		for (int i = 0; i < SkillList_.Count; i++) SkillList_[i].SetActive(false);
 		int index = 0;
 		foreach (ClientSkill skill in role.Skills)
 		{
@@ -489,14 +490,17 @@ public class UIDungeonPanel : UIPanelBehaviour
 	public void SemiautoSelectSkill(ClientRole role)
 	{
 		SetRoleSkillInfo(role);
-		StartCoroutine(SkillList_[1].SemiautoSelect());
+		SemiautoRoutine_ = SkillList_[1].SemiautoSelect();
+		StartCoroutine(SemiautoRoutine_);
 	}
+
+	private IEnumerator SemiautoRoutine_;
 	
 	public void OnRoleIconPress()
 	{
 		if (BattleSys.CurrentMap.IsScenarioMap()) return;
 		
-		StopAllCoroutines();
+		if (SemiautoRoutine_ != null) StopCoroutine(SemiautoRoutine_);
 		for (int i = 0; i < SkillList_.Count; i++ )
 		{
 			SkillList_[i].RestorePosition();
