@@ -134,7 +134,7 @@ public class UIVipListItem : MonoBehaviour
                     Items_[i].SetFragmentActive(false);
                     break;
                 case (int)GiftType.Costume:
-                    proto.RoleReference roleRef = GlobalConfig.GetRoleReference(giftItem.id);
+                    proto.RoleReference roleRef = GlobalConfig.GetRoleReference(giftItem.refid);
                     Items_[i].SetRole(roleRef);
                     Items_[i].SetItemNum(giftItem.amount);
                     Items_[i].SetIconSize(68, 68);
