@@ -119,7 +119,7 @@ public class CityCloudDisplay {
 				}
 				
 				yield return new WaitForSeconds(1);
-				AllSectionGo_[i].SetActive(true);
+				AllSectionGo_[i].SetActive(PlayerSys.IsSectionOpened(i+1));
 			} 
 		}
 		Sections_ = curSetion;
