@@ -448,6 +448,7 @@ public class ArenaSys
                 }
             }
         }
+        SetDefensePower();
         PlayerSys.RaiseBattleIndxAllChangedEvent();
     }
 }
