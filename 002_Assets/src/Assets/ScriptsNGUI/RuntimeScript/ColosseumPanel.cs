@@ -198,6 +198,7 @@ public class ColosseumPanel : UIPanelBehaviour
 			}
 
 			AllRoles_[i].SetLightActive(flag);
+			AllRoles_[i].SetActive(true);
 		}
 
 		for (int i = ColosseumSys.AllRoles.Count; i < MAX_ALL_ROLES; i++)
