@@ -104,9 +104,10 @@ public class RestrictionShopPanel : MonoBehaviour
             }
         }
 
-        timeLabel.text = (mallItem.maxbuy - times/mallItem.count) + "/" + mallItem.maxbuy.ToString();
+        int bought = mallItem.count > 0 ? times / mallItem.count : times;
+        timeLabel.text = (mallItem.maxbuy - bought) + "/" + mallItem.maxbuy.ToString();
 
-        if (mallItem.maxbuy <= times)
+        if (mallItem.maxbuy <= bought)
         {
             button.isEnabled = false;
             Global.SetSprite(buttonSprite, "an6", false);
