@@ -192,7 +192,7 @@ public class HeroDetailsPropertyPanel
 
 
         //Speed
-        Spe_.text = (reference.act_speed + skill_effect_value[(int)AttrTypeChange.em_Attr_Type.Attr_Act_Speed]) + " [00fb00]" +
+        Spe_.text = reference.act_speed + " [00fb00]" +
                     ((final_property[(int)AttrTypeChange.em_Attr_Type.Attr_Act_Speed] == 0) ? string.Empty : " + " + final_property[(int)AttrTypeChange.em_Attr_Type.Attr_Act_Speed]);
         //高级属性
 
