@@ -99,6 +99,8 @@ public class HeroTests
     {
         OpenHero(0, 0);
         Assert.Equal("旋风斩", BootedGame.Label(Main + "SkillLevelUp/SkillInfo/NameLabel"));
+        Assert.Equal("400", BootedGame.Label(Main + "SkillLevelUp/GoldIcon/PriceLabel"));
+        PackageSys.SetMoney(400, PackageSys.GetCoins());    // exactly the price is enough
         Click(Main + "SkillLevelUp/SkillLevelupButton");
         Assert.Equal("Lv.4", BootedGame.Label(Main + "SkillLevelUp/SkillInfo/LevelLabel"));
         Assert.Equal("500", BootedGame.Label(Main + "SkillLevelUp/GoldIcon/PriceLabel"));

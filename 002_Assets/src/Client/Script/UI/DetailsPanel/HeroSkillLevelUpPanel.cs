@@ -156,7 +156,7 @@ public class HeroSkillLevelUpPanel
             return;
         }
 
-        if (PackageSys.GetGold() > LevelUpCost_)
+        if (PackageSys.GetGold() >= LevelUpCost_)
         {
             if (!NoviceGuideDef.CheckNoviceLevel(NoviceGuideDef.GuideType.SkillLevelUp, true))
                 return;
