@@ -680,8 +680,8 @@ public class TreasuryPanel : MonoBehaviour
             }
             else
             {
-                str = string.Format(Global.GetSysNotice(500156), Global.GetSysNotice(500157) + (NeedWandCount_) +
-                     " + " + Global.GetSysNotice(500158) + (total_item_count - NeedWandCount_) * ItemWandPrice_);
+                str = string.Format(Global.GetSysNotice(500156), Global.GetSysNotice(500157) + (PackageSys.GetCount(ItemWandID_)) +
+                     " + " + Global.GetSysNotice(500158) + (total_item_count - PackageSys.GetCount(ItemWandID_)) * ItemWandPrice_);
             }
 
         }
