@@ -672,7 +672,7 @@ public class RoleDungeonDisplay : MonoBehaviour
         //判断能否进战
 		if (src.Spell.Range)
 		{
-			Movespeed_ = Character_.Speed * 5.0f;
+			Movespeed_ = Character_.Speed > 0 ? Character_.Speed * 5.0f : Movespeed_;
 			yield return StartCoroutine(OnNormalMove(OriginPosition, Vector3.zero));
 		}
 
@@ -768,7 +768,7 @@ public class RoleDungeonDisplay : MonoBehaviour
 			}
 			else
 			{
-				Movespeed_ = Character_.Speed * 5.0f;
+				Movespeed_ = Character_.Speed > 0 ? Character_.Speed * 5.0f : Movespeed_;
 				join.StartSubtask(OnNormalMove(castingPosition, castingFacing));
 			}
 		}
@@ -846,7 +846,7 @@ public class RoleDungeonDisplay : MonoBehaviour
 			}
 			else
 			{
-				Movespeed_ = Character_.Speed * 5.0f;
+				Movespeed_ = Character_.Speed > 0 ? Character_.Speed * 5.0f : Movespeed_;
 				yield return StartCoroutine(OnNormalMove(OriginPosition, Vector3.zero));
 			}
 		}
@@ -855,9 +855,10 @@ public class RoleDungeonDisplay : MonoBehaviour
 		TempVec.x = IsPlayer ? TempVec.x + 100 : TempVec.x - 100;
 		
 		Vector3 direction = TempVec - transform.position;
-		while (transform.rotation.eulerAngles.y != Quaternion.LookRotation(direction).eulerAngles.y)
+		while (transform.rotation != Quaternion.LookRotation(direction))
 		{
 			transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation(direction), MoveConfig.RotateSpeed);
+			yield return null;
 		}
 		
 		PlayCastAnimation("ready", WrapMode.Loop, true, 0);
