@@ -594,6 +594,7 @@ public class DungeonPanel : UIPanelBehaviour {
         if (StrongHold_.IsCurrentEventTrigger()) {
             if(!IsFinished_) {
                 Global.Instance.SetNotice(Global.GetSysNotice((int)(NoticeType.SECTION_NO_FINISHED)));
+                return;
             } else {
                 OpenStrongHold();
                 ClickId_ = int.Parse(UIEventTrigger.current.gameObject.name);
