@@ -388,7 +388,8 @@ public class NoviceGuide : UIPanelBehaviour
             }
             else
             {
-                targetGo = UIManager.Current.transform.FindChild(fullPath).gameObject;
+                Transform targetTrans = UIManager.Current.transform.FindChild(fullPath);
+                targetGo = targetTrans != null ? targetTrans.gameObject : null;
             }
             if (targetGo == null)
             {
