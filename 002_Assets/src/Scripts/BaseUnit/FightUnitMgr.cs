@@ -72,13 +72,16 @@ public class FightUnitMgr
                     }
                     else
                     {
-                        if (rhs.UnitType == FightUnitType.BUFF)
+                        if (rhs.UnitType == FightUnitType.BUFF && lhs.UnitType != FightUnitType.BUFF)
                         {
                             return 1;
                         }
+                        else if (lhs.UnitType == FightUnitType.BUFF && rhs.UnitType != FightUnitType.BUFF)
+                        {
+                            return -1;
+                        }
                         else
                         {
-                            if (lhs.UnitType == FightUnitType.HERO)
                             {
                                 if (lhs.ID > rhs.ID)
                                 {
