@@ -73,6 +73,11 @@ public class StrongHoldInformation : MonoBehaviour
             }
         }
 
+        if (Section_ == null)
+        {
+            return;
+        }
+
         if (Section_.sh_boss)
         {
             if (StrongHoldSys.GetBossStrongHoldStatus(section.id) != null)
@@ -275,7 +280,7 @@ public class StrongHoldInformation : MonoBehaviour
                     CanReceiveTime_ = 0;
                 }
 
-                CoinLabel_.text = ((int)((CoolingTime_ - CanReceiveTime_) * (AllawardNum_ / CoolingTime_))).ToString();
+                CoinLabel_.text = CoolingTime_ == 0 ? 0.ToString() : ((int)((CoolingTime_ - CanReceiveTime_) * (AllawardNum_ / CoolingTime_))).ToString();
             }
         }
         else
