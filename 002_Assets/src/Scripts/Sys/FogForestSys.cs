@@ -77,6 +77,12 @@ public static class FogForestSys
 				crole.RoleIndex = msg.role(index).id;
 				crole.BattleIndex = oldClientRole.BattleIndex;
 				Roles[entry.Key][msg.role(index).id] = crole;
+				if(crole.IsOnBattle())
+				{
+					SectionReference sef = GlobalConfig.GetSectionReference(entry.Key);
+					if(BattleRoles[sef.difficulty - 1, crole.BattleIndex] == oldClientRole)
+						BattleRoles[sef.difficulty - 1, crole.BattleIndex] = crole;
+				}
 			}
 		}
 	}
