@@ -172,12 +172,12 @@ public class NoviceGuideTests
                 Click("MainUI/LevelUpPanel/NewFeatures/Button");
                 Assert.Null(NGUIScreen.Find("MainUI/LevelUpPanel"));
 
-                // announced already: the next level-up panel closes on the first click
+                // announced already: the next level-up panel goes on to the store (2000, past GuideType.All = 1971)
                 PlayerSys.SetBeforeLevel(12);
                 UIManager.ShowPanel<LevelUpPanel>();
                 BootedGame.Run(0.2f);
                 Click("MainUI/LevelUpPanel/Background");
-                Assert.Null(NGUIScreen.Find("MainUI/LevelUpPanel"));
+                Assert.Equal("商店开放了", BootedGame.Label("MainUI/LevelUpPanel/NewFeatures/Label"));
             }
             finally
             {

@@ -81,7 +81,7 @@ public class NoviceGuideDef
     // 检查是否是新功能开启
     public static bool CheckNewFeatures(UILabel label)
     {
-        for (GuideType i = NoviceGuideDef.GuideType.NormalDungeon1; i != NoviceGuideDef.GuideType.All; i++)
+        for (GuideType i = NoviceGuideDef.GuideType.NormalDungeon1; i <= NoviceGuideDef.GuideType.OpenBox; i++)
         {
             NewFeaturesInfo info;
             Global.NewFeaturesInfoList.TryGetValue(i, out info);
