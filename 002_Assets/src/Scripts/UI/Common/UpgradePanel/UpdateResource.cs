@@ -19,6 +19,7 @@ public class UpdateResource : MonoBehaviour
     int mMaxNum = 7;
     int mChildMaxNum = 0;
     int mChildNowNum = 0;
+    bool mDownloadFailed = false;
     string LocalRLPath_ = string.Empty;
     List<string> HintContent_ = new List<string>();
 
@@ -166,10 +167,13 @@ public class UpdateResource : MonoBehaviour
                 continue;
             }
             mContent = "Download:" + item.Path;
+            if (File.Exists(writePath))
+                File.Delete(writePath);
             yield return StartCoroutine(DownloadToLocal(readPath, writePath));
             if (!File.Exists(writePath))
             {
                 UnityEngine.Debug.LogError("Download file failed:" + readPath);
+                mDownloadFailed = true;
                 yield break;
             }
             mChildNowNum++;
@@ -407,6 +411,12 @@ public class UpdateResource : MonoBehaviour
         }
 
         yield return StartCoroutine(DownLoadResource());
+        if (mDownloadFailed)
+        {
+            mDownloadFailed = false;
+            UGUIMessageBox.Show("提示", "网络异常，请检查网络", "重试", OnDialogClick);
+            yield break;
+        }
         mNowNum++;
 
         // 下载完资源之后再下载DefineStorage
