@@ -88,11 +88,11 @@ namespace UIElements
 
                 if (!enabled)
                 {
-                    OperateSprite_.SetActive(false);
+                    if (OperateSprite_) OperateSprite_.SetActive(false);
                     return;
                 }
 
-                OperateSprite_.SetActive(role.Grade >= nextEquipGradeReference.gradelimit && !(role.Level < nextEquipGradeReference.levellimit));
+                if (OperateSprite_) OperateSprite_.SetActive(role.Grade >= nextEquipGradeReference.gradelimit && !(role.Level < nextEquipGradeReference.levellimit));
             }
         }
 
