@@ -79,7 +79,7 @@ namespace UIElements
 
         public void SetItem(ClientItem item, bool bShowFrame = true, bool bReset = false, string iconRes = null)
         {
-            SetItem(item.Reference);
+            SetItem(item.Reference, bShowFrame, bReset, iconRes);
             if (Num_)
             {
                 Num_.text = item.Count.ToString();
@@ -98,7 +98,7 @@ namespace UIElements
             {
                 SetIcon(icon, bReset);
             }
-            if (Name_)
+            if (Name_ && role != null)
             {
                 Name_.text = role.name;
             }
