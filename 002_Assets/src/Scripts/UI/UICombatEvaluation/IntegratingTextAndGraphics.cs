@@ -27,6 +27,7 @@ public class IntegratingTextAndGraphics : MonoBehaviour {
     private GameObject mLabelTemplate;
     private GameObject mSpriteTemplate;
     private bool mReposition;
+    private List<GameObject> mWidgets = new List<GameObject>();
 
         
 
@@ -92,6 +93,14 @@ public class IntegratingTextAndGraphics : MonoBehaviour {
         mMaxLineWidth = maxLineWidth;
         mNowMaxSize = Vector2.zero;
         mLine = 0;
+        for (int w = 0; w < mWidgets.Count; w++)
+        {
+            if (mWidgets[w] != null)
+            {
+                Destroy(mWidgets[w]);
+            }
+        }
+        mWidgets.Clear();
 
         int indexFirst = 0;         //控制符前字符串所在位置
         int indexLast = 0;          //控制符后字符串所在位置
@@ -109,6 +118,9 @@ public class IntegratingTextAndGraphics : MonoBehaviour {
         //根据*#，#*分割字符串
         while (str.Length > 0)
         {
+            temp = string.Empty;
+            function = string.Empty;
+            functionName = string.Empty;
             indexFirst = str.IndexOf("*#");
             if (indexFirst == -1)
             {
@@ -325,6 +337,7 @@ public class IntegratingTextAndGraphics : MonoBehaviour {
 
         //添加
         GameObject go = NGUITools.AddChild(gameObject, mLabelTemplate);
+        mWidgets.Add(go);
 
 
         UILabel label = go.GetComponent<UILabel>();
@@ -367,6 +380,7 @@ public class IntegratingTextAndGraphics : MonoBehaviour {
 
         //添加超链接
         GameObject go = Instantiate(mLabelTemplate) as GameObject;
+        mWidgets.Add(go);
         UILabel label = go.GetComponent<UILabel>();
         go.transform.parent = transform;
         label.transform.localScale = Vector3.one;
@@ -415,6 +429,7 @@ public class IntegratingTextAndGraphics : MonoBehaviour {
     {
         //添加图片
         GameObject go = Instantiate(mSpriteTemplate) as GameObject;
+        mWidgets.Add(go);
         UISprite sprite = go.GetComponent<UISprite>();
         go.transform.parent = transform;
         go.transform.localScale = Vector3.one;
