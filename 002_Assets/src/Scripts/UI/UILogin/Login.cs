@@ -13,6 +13,7 @@ public class Login : MonoBehaviour
     UIInput Account_;
     bool BinLoaded_;
     bool LoginRequested_;
+    bool BinLoading_;
     ServerInfo Server_;
 
     void Awake()
@@ -43,6 +44,7 @@ public class Login : MonoBehaviour
             RuntimeSetting.GameServerPort = Server_.Port;
         }
         RuntimeSetting.ReferenceFilePath = AssetLoader.GetResourceRemoteUrl("res/runtimebin/reference.bytes");
+        BinLoading_ = true;
         StartCoroutine(Global.LoadBin(OnBinLoaded));
     }
 
@@ -54,7 +56,8 @@ public class Login : MonoBehaviour
     void OnBinLoaded(bool success)
     {
         BinLoaded_ = success;
-        if (LoginRequested_)
+        BinLoading_ = false;
+        if (LoginRequested_ && success)
         {
             DoLogin();
         }
@@ -67,6 +70,11 @@ public class Login : MonoBehaviour
         if (BinLoaded_)
         {
             DoLogin();
+        }
+        else if (!BinLoading_)
+        {
+            BinLoading_ = true;
+            StartCoroutine(Global.LoadBin(OnBinLoaded));
         }
     }
 
