@@ -138,7 +138,7 @@ public class UpgradePanel : UIPanelBehaviour
         {
             ClickIndex_ = (int)subParam;
         }
-        if (ShowType_ == _ShowType.NotHaveHeroFragment)
+        if (ShowType_ == _ShowType.HeroFragment || ShowType_ == _ShowType.NotHaveHeroFragment)
         {
             ShowHeroFragment();
         }
