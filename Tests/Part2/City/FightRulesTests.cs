@@ -137,6 +137,22 @@ public class FightRulesTests
     }
 
     [Fact]
+    public void AShieldKeepsItsShareOfTheHitOff()
+    {
+        ClientRole knight = Role(101, 0);
+        ClientRole goblin = Role(201, 0);
+        proto.BuffReference half = new proto.BuffReference();
+        half.bufftype = (int)BUFF_TYPE.BT_ADD_SHIELD;       // 护盾: the hit taken at effect1 / 10000
+        half.effect1 = 5000;
+        Buff shield = new Buff(half, 1);
+        shield.Attach(goblin);
+        shield.DoBuffEffect();
+        proto.SkillEffect hit = Skills(Begin(TeamOf(knight), TeamOf(goblin)), Mine(0))[0].effect(0);
+        Assert.Equal(-110 / 2, hit.val);
+        Assert.Equal(700 - 110 / 2, hit.hp);
+    }
+
+    [Fact]
     public void APoisonTicksOnItsIntervalThenExpires()
     {
         ClientRole knight = Role(101, 0);

@@ -164,7 +164,7 @@ public class FightService : MonoBehaviour {
         FightResult result = ComputeDamage(caster, target, skill);
         if(target.CheckStatus((int)BattleStatus.Bulwark))
         {
-            result.Hp = -Utility.GetValueByRate(result.Hp, target.BattleProperty.Shield);
+            result.Hp = Utility.GetValueByRate(result.Hp, target.BattleProperty.Shield);
         }
         target.ChangeHP(result.Hp);
         proto.SkillEffect skillEffect = new proto.SkillEffect();
@@ -373,7 +373,7 @@ public class FightService : MonoBehaviour {
                 BuffProcessor.Instance.DeattachBuff(target, buffbytype);
                 FightUnitMgr_.RemoveFightUnit(buffbytype.ID);
                 Debug.Log("相同type的buff,移除");
-            } else {
+            } else if (replaceid == 0) {
                 return null;
             }
         }
