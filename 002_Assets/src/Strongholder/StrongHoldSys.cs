@@ -528,7 +528,7 @@ public class StrongHoldSys
             }
             else if (section.sh_boss)
             {
-                sum = (int)(((gold.min_amount + GetAllStarNum(section) * (int)equip.min_amount)* (1 + 0.5f * (GetAllRoleStar(section) / 350) + 0.5f * (GetAllRoleStar(section) / 25)) * GlobalConfig.GetStrongHoldReferenceByHours(time).multiple));
+                sum = (int)(((gold.min_amount + GetAllStarNum(section) * (int)equip.min_amount)* (1 + 0.5f * (GetAllRoleStar(section) / 350f) + 0.5f * (GetAllRoleStar(section) / 25f)) * GlobalConfig.GetStrongHoldReferenceByHours(time).multiple));
             }
         }
 
