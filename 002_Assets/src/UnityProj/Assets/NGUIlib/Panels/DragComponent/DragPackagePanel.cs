@@ -450,11 +450,12 @@ public class DragPackagePanel : UIPanelBehaviour
 
     void OnMaterialTypeButtonClick()
     {
-        MaterialType_ = int.Parse(UIEventTrigger.current.name);
-        if (NoviceGuide.Instance.IsGuide(NoviceGuideDef.GuideType.OpenBox) && MaterialType_ != 3)
+        int type = int.Parse(UIEventTrigger.current.name);
+        if (NoviceGuide.Instance.IsGuide(NoviceGuideDef.GuideType.OpenBox) && type != 3)
         {
             return;
         }
+        MaterialType_ = type;
 
         for (int i = 0; i < MAX_MAT_COUNT; ++i)
         {
