@@ -265,7 +265,7 @@ public class AISkillSelector
         baseDamage = Utility.GetValueByRate(baseDamage, MAX_DAMAGE_RATE + Caster_.MDmgInc - target.MDmgDec);
 
         // 被魔法攻击类型增加
-        int rateBase = MAX_DAMAGE_RATE + Caster_.BattleProperty.NormalMDmgAdd;
+        int rateBase = MAX_DAMAGE_RATE + target.BattleProperty.MHurtAdjust;
         if (skill.IsNormalAttack())
         {
             rateBase += Caster_.BattleProperty.NormalMDmgAdd;
@@ -621,7 +621,7 @@ public class AISkillSelector
             if (t == null)
                 continue;
 
-            if (t.Reference.occupation == (int)OCCUPATION_TYPE.OCCUPATION_ASSASSIN)
+            if (t.IsAlive() && t.Reference.occupation == (int)OCCUPATION_TYPE.OCCUPATION_ASSIST)
             {
                 assistHero += 1;
             }
@@ -636,19 +636,20 @@ public class AISkillSelector
     {	
         OurTeam_ = myTeam;
         TargetTeam_ = enemyTeam;
+        Team targetTeam = enemyTeam;
 
         if (skill.Reference.skill_type == (int)SKILL_TYPE.CURE_TYPE)
         {
-            TargetTeam_ = myTeam;
+            targetTeam = myTeam;
         }
 
-        List<int> targetList = LineUp.GetTarget(skill.Reference.target_type, OurTeam_, TargetTeam_, Caster_);
+        List<int> targetList = LineUp.GetTarget(skill.Reference.target_type, OurTeam_, targetTeam, Caster_);
 
         List<ClientRole> retTargetList = new List<ClientRole>();
 
         foreach (int pos in targetList)
         {
-            ClientRole temp = TargetTeam_.Roles[pos];
+            ClientRole temp = targetTeam.Roles[pos];
             if (temp != null && temp.IsAlive())
             {
                 retTargetList.Add(temp);
