@@ -132,6 +132,7 @@ public class PrizeNotice : MonoBehaviour
                             item.SetFragment("null");
                             item.SetIconSize(44, 44);
                             item.SetFrameSize(50, 50);
+                            item.SetActive(true);
                         }
                     }
                     break;
@@ -147,6 +148,7 @@ public class PrizeNotice : MonoBehaviour
                             UIitem.SetFrameActive(true);
                             UIitem.SetIconSize(44, 44);
                             UIitem.SetFrameSize(50, 50);
+                            UIitem.SetActive(true);
                         }
                     }
                     break;
@@ -224,6 +226,7 @@ public class PrizeNotice : MonoBehaviour
                             item.SetFragment("null");
                             item.SetIconSize(44, 44);
                             item.SetFrameSize(50, 50);
+                            item.SetActive(true);
                         }
                     }
                     break;
@@ -239,6 +242,7 @@ public class PrizeNotice : MonoBehaviour
                             UIitem.SetFrameActive(true);
                             UIitem.SetIconSize(44, 44);
                             UIitem.SetFrameSize(50, 50);
+                            UIitem.SetActive(true);
                         }
                     }
                     break;
@@ -317,6 +321,7 @@ public class PrizeNotice : MonoBehaviour
                             item.SetFragment("null");
                             item.SetIconSize(44, 44);
                             item.SetFrameSize(50, 50);
+                            item.SetActive(true);
                         }
                     }
                     break;
@@ -332,6 +337,7 @@ public class PrizeNotice : MonoBehaviour
                             UIitem.SetFrameActive(true);
                             UIitem.SetIconSize(44, 44);
                             UIitem.SetFrameSize(50, 50);
+                            UIitem.SetActive(true);
                         }
                     }
                     break;
@@ -409,6 +415,7 @@ public class PrizeNotice : MonoBehaviour
                             item.SetFragment("null");
                             item.SetIconSize(44, 44);
                             item.SetFrameSize(50, 50);
+                            item.SetActive(true);
                         }
                     }
                     break;
@@ -424,6 +431,7 @@ public class PrizeNotice : MonoBehaviour
                             UIitem.SetFrameActive(true);
                             UIitem.SetIconSize(44, 44);
                             UIitem.SetFrameSize(50, 50);
+                            UIitem.SetActive(true);
                         }
                     }
                     break;
@@ -532,6 +540,7 @@ public class PrizeNotice : MonoBehaviour
                             item.SetFragment("null");
                             item.SetIconSize(44, 44);
                             item.SetFrameSize(50, 50);
+                            item.SetActive(true);
                             itemIndex++;
                         }
                     }
