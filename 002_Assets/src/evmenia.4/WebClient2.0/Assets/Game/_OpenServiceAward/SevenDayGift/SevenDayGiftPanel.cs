@@ -73,7 +73,7 @@ public class SevenDayGiftPanel : UIPanelBehaviour
         AlreadyGet = (timeSpan.Ticks < 0);
         
         int ListIndex = 0;
-        if (AlreadyGet)
+        if (AlreadyGet || AlreadyGetDayNum_ >= MAX_GET_GIFT_DAY)
         {
             for (int i = AlreadyGetDayNum_; i < MAX_GET_GIFT_DAY; ++i)
             {
