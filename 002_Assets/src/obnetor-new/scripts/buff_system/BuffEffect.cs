@@ -471,7 +471,7 @@ public class BuffEffect
 		}
 		else
 		{
-			role.BattleProperty.RageSave -= buff.Effect2;
+			role.BattleProperty.RageSave += buff.Effect1;
 		}
 		return 0;
 	}
