@@ -379,6 +379,7 @@ namespace OldDef
 
 		public bool ChangMaterialInfo()
 		{
+			bool result = true;
 			foreach (MaterialInfo mat in materials)
 			{
 				if (mat.materialPath.Contains("cutoff"))
@@ -401,15 +402,14 @@ namespace OldDef
 						textureInfo.settingName = "_SpecularMap";
 						textureInfo.texturePath = Path;
 						mat.Add(textureInfo);
-						return true;
 					}
 					else
 					{
-						return false;
+						result = false;
 					}
 				}
 			}
-			return true;
+			return result;
 		}
 
 		public void Add(TXeffectInfo ti)
