@@ -843,6 +843,12 @@ namespace OldDef
 
 			return base.GetProperties(value);
 		}
+
+		public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context,
+			object value, Attribute[] attributes)
+		{
+			return GetProperties(value);
+		}
 	}
 
 	#endregion
