@@ -219,7 +219,7 @@ public class DragQuestListItem : MonoBehaviour {
                 case proto.GiftReference._GiftType.R_ROLE:
                     {
 
-                        proto.RoleReference item = GlobalConfig.GetRoleReference(config.id);
+                        proto.RoleReference item = GlobalConfig.GetRoleReference(config.refid);
                         Items_[index].SetRole(item, true, false);
                         Items_[index].SetItemNum(config.amount);
                         Items_[index].SetIconSize(68, 68);
