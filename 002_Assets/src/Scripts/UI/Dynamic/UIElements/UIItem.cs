@@ -142,14 +142,14 @@ namespace UIElements
             Num_.color = color;
         }
 
-        public void SetIconSize(int height, int width)
+        public void SetIconSize(int width, int height)
         {
-            base.SetIconSize(height, width);
+            base.SetIconSize(width, height);
         }
 
-        public void SetFrameSize(int width, int height)
+        public void SetFrameSize(int height, int width)
         {
-            base.SetFrameSize(width,height);
+            base.SetFrameSize(height, width);
         }
 
         public void SetItemColor(Color color)
