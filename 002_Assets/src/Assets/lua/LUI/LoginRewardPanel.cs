@@ -125,7 +125,7 @@ public class LoginRewardPanel : MonoBehaviour
     /// <param name="today"></param>
     void UpdateList(int today)
     {
-        RewardInfoPanel_.SetAvtive(true);
+        RewardInfoPanel_.SetActive(true);
         LoginNum_.text = string.Format(Global.GetSysNotice(500221), today);
         RewardItems_[today - 1].SetContent(GlobalConfig.GetAwardReference(today));
     }

@@ -154,7 +154,7 @@ public class LoginRewardInfoPanel
         VipRewardLabelText_.text = string.Format(Global.GetSysNotice(500184), prize.probability);
     }
 
-    public void SetAvtive(bool active)
+    public void SetActive(bool active)
     {
         Root_.SetActive(active);
     }
