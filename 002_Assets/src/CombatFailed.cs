@@ -14,7 +14,7 @@ public class CombatFailed : UIPanelBehaviour, IFormationPanel
     private UIElements.UIBase BtnLevelupHero_;
     private UIElements.UIBase BtnSkillLevelup_;
 	private GameObject NormalFailed_;
-	private OnlinePVPEvaluation CososseumEvaluation_;
+	private OnlinePVPEvaluation ColosseumEvaluation_;
 
     private UIElements.UIRole Role_;
 
@@ -79,8 +79,8 @@ public class CombatFailed : UIPanelBehaviour, IFormationPanel
 
         NormalFailed_ = transform.FindChild("Normal").gameObject;
 
-		CososseumEvaluation_ = new global::OnlinePVPEvaluation( t.FindChild("Special"));
-		CososseumEvaluation_.SetActive( false );
+		ColosseumEvaluation_ = new global::OnlinePVPEvaluation( t.FindChild("Special"));
+		ColosseumEvaluation_.SetActive( false );
 
         Role_ = new UIElements.UIRole( t.FindChild("Special/Icon") );
 
@@ -133,7 +133,7 @@ public class CombatFailed : UIPanelBehaviour, IFormationPanel
     {
         if ( BattleSys.CurrentMap.IsOnlinePVP() )
         {
-			CososseumEvaluation_.ShowOnlinePVPCommbatEvaluation( BattleSys.LastFightResult, PVPManager.Instance.PvPType );
+			ColosseumEvaluation_.ShowOnlinePVPCommbatEvaluation( BattleSys.LastFightResult, PVPManager.Instance.PvPType );
 
             if (PVPManager.Instance.PvPType == 1)
             {
@@ -160,7 +160,7 @@ public class CombatFailed : UIPanelBehaviour, IFormationPanel
 			NormalFailed_.SetActive( true );
 			BtnRetry_.SetActive( true );
 
-			CososseumEvaluation_.SetActive( false );
+			ColosseumEvaluation_.SetActive( false );
 			
 			if ( BattleSys.CurBattleType == BattleType.Absysm || BattleSys.CurBattleType == BattleType.Arena )
 			{

@@ -26,7 +26,7 @@ public class CombatEvaluation : UIPanelBehaviour, IFormationPanel
     private UILabel Hurt_;
     private UILabel Gold_;
     private GameObject NormalPanel_;
-    private OnlinePVPEvaluation CososseumEvaluation_;
+    private OnlinePVPEvaluation ColosseumEvaluation_;
     //判断是否为赚钱副本类型
     private bool IsGoldMap_ = false;
     private UIElements.UIBase Statistics_;
@@ -66,8 +66,8 @@ public class CombatEvaluation : UIPanelBehaviour, IFormationPanel
         SpinningLight_ = new UIElements.UISpinningLight(offTrans.FindChild("SpinningLight"));
         SpinningLight_.Reset();
         ComabtScore_ = new UIElements.UIBigStarInCE(offTrans.FindChild("Score"));
-        CososseumEvaluation_ = new OnlinePVPEvaluation(offTrans.FindChild("Special"));
-        CososseumEvaluation_.SetActive(false);
+        ColosseumEvaluation_ = new OnlinePVPEvaluation(offTrans.FindChild("Special"));
+        ColosseumEvaluation_.SetActive(false);
 
         StatisticsPanel_ = offTrans.FindChild("Statistics").gameObject;
         StatisticsPanel_.SetActive(false);
@@ -561,7 +561,7 @@ public class CombatEvaluation : UIPanelBehaviour, IFormationPanel
         BtnExit_.SetActive(true);
         NormalPanel_.SetActive(true);
         Statistics_.SetActive(true);
-        CososseumEvaluation_.SetActive(false);
+        ColosseumEvaluation_.SetActive(false);
         if (BattleSys.CurrentMap.IsStoryLineMap())
         {
             proto.MapReference map = BattleSys.CurrentMap;
@@ -574,7 +574,7 @@ public class CombatEvaluation : UIPanelBehaviour, IFormationPanel
         }
         else if (BattleSys.CurrentMap.IsOnlinePVP())
         {
-            CososseumEvaluation_.ShowOnlinePVPCommbatEvaluation(BattleSys.LastFightResult, PVPManager.Instance.PvPType);
+            ColosseumEvaluation_.ShowOnlinePVPCommbatEvaluation(BattleSys.LastFightResult, PVPManager.Instance.PvPType);
             BtnRetry_.SetActive(false);
             if (PVPManager.Instance.PvPType == (int)PVPManager.PVPType.COLOSSEUM)
             {
