@@ -674,14 +674,15 @@ public class TreasuryPanel : MonoBehaviour
         }
         if (NeedWandCount_ > 0)
         {
-            if (PackageSys.GetCount(ItemWandID_) >= total_item_count)
+            int wands = PackageSys.GetCount(ItemWandID_);
+            if (wands >= total_item_count)
             {
                 str = string.Format(Global.GetSysNotice(500156), Global.GetSysNotice(500157) + total_item_count);
             }
             else
             {
-                str = string.Format(Global.GetSysNotice(500156), Global.GetSysNotice(500157) + (PackageSys.GetCount(ItemWandID_)) +
-                     " + " + Global.GetSysNotice(500158) + (total_item_count - PackageSys.GetCount(ItemWandID_)) * ItemWandPrice_);
+                str = string.Format(Global.GetSysNotice(500156), Global.GetSysNotice(500157) + wands +
+                     " + " + Global.GetSysNotice(500158) + (total_item_count - wands) * ItemWandPrice_);
             }
 
         }
