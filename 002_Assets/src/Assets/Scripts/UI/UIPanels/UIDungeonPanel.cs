@@ -469,7 +469,6 @@ public class UIDungeonPanel : UIPanelBehaviour
 		foreach (ClientSkill skill in role.Skills)
 		{
 			if (index >= SkillList_.Count) break;
-			SkillList_[index].SetActive(false);
             if (skill.Reference.caster_type == 0)
 			{
 				SkillList_[index].SetSkill(skill.Id, !skill.Lock);
