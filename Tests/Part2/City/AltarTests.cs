@@ -122,7 +122,7 @@ public class AltarTests
     [Fact]
     public void TenGoldCallsAskForTheGoldAndForCallsLeftToday()
     {
-        int paidCalls = PlayerInfo.Instance.Herocalltimes_Gold_Nofree;
+        int paidCalls = PlayerInfo.Instance.Herocalltimes_Gold_Nofree, gold = PackageSys.GetGold(), coins = PackageSys.GetCoins();
         OpenAltar();
         try
         {
@@ -131,6 +131,13 @@ public class AltarTests
             Click(Altar + "Pray/Ten/BuyButton");                 // 90000 gold
             Assert.Equal("金币不足，是否购买金币？", Text("Global/Anchor/UINotice/Label"));
             Click("Global/Anchor/UINotice/Cancel");
+
+            // with the gold: the ten slots show ten of the eleven prizes, then the confirmation
+            PackageSys.SetMoney(90000, coins);
+            Click(Altar + "Pray/Ten/BuyButton");
+            BootedGame.RunUntil(() => NGUIScreen.Find(Draw + "ConfirmButton") != null, 20f);
+            Assert.Equal("骑士之魂X1", BootedGame.Label(Draw + "DrawTenHeroContent/9/Name"));
+            Click(Draw + "ConfirmButton");
 
             PlayerInfo.Instance.Herocalltimes_Gold_Nofree = 1;    // ten more than the 10 of VIP 0
             BootedGame.Run(0.1f);
@@ -141,6 +148,7 @@ public class AltarTests
         finally
         {
             PlayerInfo.Instance.Herocalltimes_Gold_Nofree = paidCalls;
+            PackageSys.SetMoney(gold, coins);
             CloseAltar();
         }
     }

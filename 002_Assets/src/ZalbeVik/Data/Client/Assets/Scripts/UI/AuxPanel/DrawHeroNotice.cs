@@ -228,13 +228,13 @@ public class DrawHeroNotice : MonoBehaviour
                     }
                     Items_[index].SetLight(itemRef.item_type == 5);
                     Items_[index].SetNameActive(false);
+                    ResetAction(ItemsGameObjects_[index]);
+                    ItemsGameObjects_[index].SetActive(true);
+                    ActionPlay(ItemsGameObjects_[index]);
+                    yield return new WaitForSeconds(0.6f);
+                    Items_[index].SetNameActive(true);
+                    index++;
                 }
-                ResetAction(ItemsGameObjects_[index]);
-                ItemsGameObjects_[index].SetActive(true);
-                ActionPlay(ItemsGameObjects_[index]);
-                yield return new WaitForSeconds(0.6f);
-                Items_[index].SetNameActive(true);
-                index++;
             }
             if (CheckHero(itemRef, itemInfo))
             {
