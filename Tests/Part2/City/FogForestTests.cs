@@ -120,7 +120,11 @@ public class FogForestTests
             Assert.Equal(BattleType.FogForest, BattleSys.CurBattleType);
             Assert.Equal((uint)1, FogForestSys.FogForestTimes[40]);
 
-            BootedGame.FightToTheEnd("DungeonUI/CombatEvaluation/Buttons/Exit");
+            // the gold of a thief among the awards counts in the gold shown
+            BootedGame.FightToTheEnd("DungeonUI/CombatEvaluation/TitleBackground");
+            PlayerSys.GetMapAward().add_thiefawards(new proto.PrizeReference { prize_type = 2, amount = 300 });
+            BootedGame.RunUntil(() => BootedGame.Label("DungeonUI/CombatEvaluation/Normal/Awards/1/Num") == "+1500", 5f);
+            BootedGame.RunUntil(() => Shown("DungeonUI/CombatEvaluation/Buttons/Exit"));
             Click("DungeonUI/CombatEvaluation/Buttons/Exit");
 
             // back in the city on the chapter: one entry left

@@ -325,18 +325,6 @@ public class CombatEvaluation : UIPanelBehaviour, IFormationPanel
                 HurtToGold_.SetActive(false);
                 Item_.SetActive(true);
                 Award_.SetActive(true);
-                if (BattleSys.CurrentMap.IsAbysm())
-                {
-                    Global.SetSprite(PlayerExpIcon_, "icon_syb", false);
-                    StartCoroutine(Utility.NguiRollingIntLabel(PlayerExp_, 0, award.abysmpoint, 1));
-                    StartCoroutine(Utility.NguiRollingIntLabel(PlayerGold_, 0, award.gold, 1));
-                }
-                else
-                {
-                    Global.SetSprite(PlayerExpIcon_, "icon_exp", false);
-                    StartCoroutine(Utility.NguiRollingIntLabel(PlayerExp_, 0, award.exp, 1));
-                    StartCoroutine(Utility.NguiRollingIntLabel(PlayerGold_, 0, award.gold, 1));
-                }
                 //本来想着服务器把金币和物品两项奖励都发来，现在迷雾之森中的小偷类地图，客户端将金币两项内容分开显示
                 if (award.thiefawards_size() != 0)
                 {
@@ -348,6 +336,18 @@ public class CombatEvaluation : UIPanelBehaviour, IFormationPanel
                             award.gold += reward.amount;
                         }
                     }
+                }
+                if (BattleSys.CurrentMap.IsAbysm())
+                {
+                    Global.SetSprite(PlayerExpIcon_, "icon_syb", false);
+                    StartCoroutine(Utility.NguiRollingIntLabel(PlayerExp_, 0, award.abysmpoint, 1));
+                    StartCoroutine(Utility.NguiRollingIntLabel(PlayerGold_, 0, award.gold, 1));
+                }
+                else
+                {
+                    Global.SetSprite(PlayerExpIcon_, "icon_exp", false);
+                    StartCoroutine(Utility.NguiRollingIntLabel(PlayerExp_, 0, award.exp, 1));
+                    StartCoroutine(Utility.NguiRollingIntLabel(PlayerGold_, 0, award.gold, 1));
                 }
             }
         }
