@@ -37,7 +37,7 @@ public class GarrisonTests
     [Fact]
     public void HeroesChosenForTheBossStrongholdGarrisonIt()
     {
-        int gold = PackageSys.GetGold(), coins = PackageSys.GetCoins(), fast = PlayerSys.GetFastHarvest();
+        int gold = PackageSys.GetGold(), coins = PackageSys.GetCoins(), fast = PlayerSys.GetFastHarvest(), resets = ArenaSys.ResetTimes;
         int waits = PlayerInfo.Instance.WaitOpenMaps.Count;
         FourthChapter(true);
         try
@@ -74,8 +74,10 @@ public class GarrisonTests
             Assert.InRange(int.Parse(BootedGame.Label(Main + "GarrisonShow/Num")), 0, StrongHoldSys.GetAllAwardNum(GlobalConfig.GetSectionReference(14), 1) - 1);
             Assert.False(StrongHoldSys.CanReceive(14));
 
-            // the hour's gold at once, for diamonds: the garrison's box closes, the day's fast harvests count one more
+            // the hour's gold at once, for diamonds: the garrison's box closes, the day's fast harvests count one more;
+            // the arena's resets of the day, all used, are no limit of it
             PlayerInfo.Instance.FastHarvest = 0;
+            ArenaSys.ResetTimes = Global.GetVIPValueByType(35);
             Click(Main + "GarrisonShow/FastButton");
             Assert.Equal("花费20钻石立即收获镇守所得？", NGUIText.StripSymbols(BootedGame.Label("Global/Anchor/UINotice/Label")));
             Click("Global/Anchor/UINotice/Ok");
@@ -94,6 +96,7 @@ public class GarrisonTests
             FourthChapter(false);
             PackageSys.SetMoney(gold, coins);
             PlayerInfo.Instance.FastHarvest = fast;
+            ArenaSys.ResetTimes = resets;
             // DungeonPanel's prize handler waits for the map after the last one clicked (Global.CheckWaitOpenMap)
             PlayerInfo.Instance.WaitOpenMaps.RemoveRange(waits, PlayerInfo.Instance.WaitOpenMaps.Count - waits);
             BootedGame.Run(0.3f);

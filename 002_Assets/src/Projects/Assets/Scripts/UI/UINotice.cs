@@ -422,7 +422,7 @@ public class UINotice : MonoBehaviour
     public void SetHarvestNotice(C2SConsumption.MainType mainType, Int32 subType, Int32 index,
                                  Int32 param1, Int32 param2, Int32 param3, bool showWindow = true)
     {
-        if (ArenaSys.ResetTimes >= Global.GetVIPValueByType(35))
+        if (PlayerSys.GetFastHarvest() >= Global.GetVIPValueByType(35))
         {
             Global.Instance.SetNotice(Global.GetSysNotice(500213));
             return;
