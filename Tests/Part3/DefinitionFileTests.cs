@@ -119,6 +119,7 @@ public class DefinitionFileTests
         Assert.Equal("sword", back.name);
         Assert.Equal("res\\module\\knight.module", back.NewModels[0].ModelPath);
         Assert.Equal(2, back.NewModels[0].Layer);
+        Assert.Equal(1 << 3, back.NewModels[0].Mask);     // the slot it takes
     }
 
     [Fact]

@@ -299,6 +299,11 @@ namespace OldDef
                  mmf.ModelPath = strRes;
                 mmf.Layer = int.Parse(xmlnode.ChildNodes[i].Attributes["layer"].Value);
                 int posCount = int.Parse(xmlnode.ChildNodes[i].Attributes["positioncount"].Value);
+                for (int j = 0; j < posCount; j++)
+                {
+                    int key = int.Parse(xmlnode.ChildNodes[i].ChildNodes[j].Attributes["key"].Value);
+                    mmf.Mask |= 1 << key;
+                }
                 info.NewModels.Add(mmf);
             }
 
