@@ -41,6 +41,7 @@ namespace UIElements
             for (var i = 0; i < 4; i++)
             {
                 Runes_.Add(root.FindChild("Runes/" + i));
+                Equips_.Add(root.FindChild("Equips/" + i));
             }
         }
 
